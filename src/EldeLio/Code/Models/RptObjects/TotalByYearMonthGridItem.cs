@@ -1,0 +1,6 @@
+namespace EldeLio.Code.Models.RptObjects
+{
+    internal class TotalByYearMonthGridItem
+    {
+    }
+}

@@ -1,0 +1,6 @@
+namespace EldeLio.Code.Models.SrcObjects
+{
+    internal class GatewayTimeGapGridItem
+    {
+    }
+}

@@ -1,0 +1,49 @@
+using System;
+using EldeLio.AppUtils;
+using EldeLio.Models.Partner;
+using EldeLio.Utils;
+using Android;
+using Android.Content;
+using Android.Content.PM;
+using Android.Database;
+using Android.Net;
+using Android.OS;
+using Android.Provider;
+using Android.Util;
+using Android.Widget;
+using Java.Lang;
+using Android.Hardware.Fingerprints;
+using Java.Security;
+using Javax.Crypto;
+
+
+namespace ValvoTec {
+  public static class PSpecific {
+    /// <summary>
+    /// Falls back to "?.?.?" if the package info cannot be read.
+    /// </summary>
+    public static string AppVersion() {
+      string versionName;
+      try {
+        var ctx = Android.App.Application.Context;
+        versionName = ctx.PackageManager.GetPackageInfo(ctx.PackageName, 0).VersionName;
+      }
+      catch { versionName = "?.?.?"; }
+      return versionName;
+    }
+
+    /// <summary>
+    /// Checks the build fingerprint for "vbox" or "generic"; a null fingerprint counts as a real
+    /// device.
+    /// </summary>
+    public static bool IsEmulator() {
+      if(Android.OS.Build.Fingerprint != null) {
+        if(Android.OS.Build.Fingerprint.Contains("vbox") || Android.OS.Build.Fingerprint.Contains("generic")) {
+          return true;
+        }
+      }
+      return false;
+    }
+
+  }
+}
