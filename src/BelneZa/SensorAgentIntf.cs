@@ -4,9 +4,7 @@ using EldeLio.HbUtils;
 using EldeLio.Utils;
 using Acr.UserDialogs;
 using EldeLio.AppUtils;
-using EldeLio.Geocode;
 using EldeLio.Events;
-using EldeLio.Data;
 
 namespace BelneZa
 {

@@ -1,6 +1,5 @@
 using EldeLio.AppUtils;
 using ZalveRix.Obnolia2;
-using ZalveRix.Utils;
 using EldeLio.Utils;
 using Newtonsoft.Json.Linq;
 using System;
@@ -12,9 +11,6 @@ using System.Threading;
 using System.Threading.Tasks;
 using BelneZa;
 using EldeLio.TempProbe;
-using BelneZa.Integration;
-using BelneZa.Analytics;
-using EldeLio.Network;
 using Xamarin.Forms;
 
 namespace ValvoTec

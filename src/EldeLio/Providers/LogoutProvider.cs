@@ -1,4 +1,3 @@
-using EldeLio.Data;
 using EldeLio.Http;
 using EldeLio.Utils;
 using Newtonsoft.Json;

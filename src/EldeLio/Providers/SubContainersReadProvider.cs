@@ -1,5 +1,4 @@
 using System.Threading;
-using Android.Util;
 
 using EldeLio.Models.AdminObjects;
 using EldeLio.Utils;

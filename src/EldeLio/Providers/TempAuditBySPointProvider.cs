@@ -1,6 +1,5 @@
 using System;
 using System.Threading;
-using Android.Util;
 
 using EldeLio.Models.RptObjects;
 using EldeLio.Utils;

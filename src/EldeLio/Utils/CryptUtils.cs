@@ -26,7 +26,8 @@ namespace EldeLio.Utils
         public static string EncryptString(string clearText)
         {
             byte[] clearBytes = System.Text.Encoding.UTF8.GetBytes(clearText);
-            SymmetricAlgorithm alg = SymmetricAlgorithm.Create();
+            // Rijndael with its 128-bit block, the default that SymmetricAlgorithm.Create() gave.
+            SymmetricAlgorithm alg = Aes.Create();
             MemoryStream ms = new MemoryStream();
             CryptoStream cs = new CryptoStream(ms, alg.CreateEncryptor(m_cryptKey, m_initVector), CryptoStreamMode.Write);
             cs.Write(clearBytes, 0, clearBytes.Length);
@@ -41,7 +42,8 @@ namespace EldeLio.Utils
             {
                 byte[] encryptedBytes = Convert.FromBase64String(encryptedText);
                 MemoryStream ms = new MemoryStream();
-                SymmetricAlgorithm alg = SymmetricAlgorithm.Create();
+                // Rijndael with its 128-bit block, the default that SymmetricAlgorithm.Create() gave.
+            SymmetricAlgorithm alg = Aes.Create();
                 CryptoStream cs = new CryptoStream(ms, alg.CreateDecryptor(m_cryptKey, m_initVector), CryptoStreamMode.Write);
                 cs.Write(encryptedBytes, 0, encryptedBytes.Length);
                 cs.Close();

@@ -54,13 +54,13 @@ namespace EldeLio.Utils
             switch (lineStyle)
             {
                 case LineStyle.Success:
-                    sb.Append("<font color=\"008800\">");
+                    sb.Append("<font color=\"#008800\">");
                     break;
                 case LineStyle.Warning:
-                    sb.Append("<font color=\"000088\">");
+                    sb.Append("<font color=\"#000088\">");
                     break;
                 case LineStyle.Error:
-                    sb.Append("<font color=\"FF0000\">");
+                    sb.Append("<font color=\"#FF0000\">");
                     break;
                 case LineStyle.h1:
                     sb.Append("<h1>");

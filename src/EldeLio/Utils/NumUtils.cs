@@ -35,9 +35,9 @@ namespace EldeLio.Utils
                 roundingContant2 /= 10.0;
             }
 
-            // Adds half a unit of the last kept digit and truncates through an int cast. With
-            // precision 2, 1.234 becomes (1.234 + 0.005) * 100 = 123.9, then 123, then 1.23.
-            double result = (int)((value + roundingContant2) * roundingContant1) / roundingContant1;
+            // Adds half a unit of the last kept digit and floors. With precision 2, 1.234 becomes
+            // (1.234 + 0.005) * 100 = 123.9, then 123, then 1.23; -1.234 gives -122.9, -123, -1.23.
+            double result = Math.Floor((value + roundingContant2) * roundingContant1) / roundingContant1;
             return result;
         }
 
