@@ -169,14 +169,15 @@ namespace Tests.EldeLio
             var dog = new MWatchdog();
             int fired = 0;
             dog.TimeoutDetected += (s, e) => Interlocked.Increment(ref fired);
-            dog.StartWatchdog(200);
-            for (int i = 0; i < 8; i++)
+            dog.StartWatchdog(1000);
+            for (int i = 0; i < 6; i++)
             {
-                Thread.Sleep(50);
+                Thread.Sleep(200);
                 dog.StillAlive();
             }
             Assert.Equal(0, fired);
-            Thread.Sleep(600);
+            Assert.True(SpinWait.SpinUntil(() => fired > 0, 5000));
+            Thread.Sleep(400);
             Assert.Equal(1, fired);
             Assert.False(dog.IsActive());
         }

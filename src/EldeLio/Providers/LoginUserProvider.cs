@@ -44,8 +44,8 @@ namespace EldeLio.Providers
             {
                 exist = JsonConvert.DeserializeObject<LoginUserResponseData>(requestResults.Content);
 
-                //save the session token from the response
-                if (exist != null)
+                //save the session token from the response; a refused sign-in keeps the previous one
+                if (exist != null && exist.ResponseCode == LoginUserResponseData.ResponseCodes.Success)
                 {
                     LibCache.SessionToken = exist.SessionToken;
                 }

@@ -23,11 +23,11 @@ namespace EldeLio.Providers
             //request body parameter is not used, Authorization is the token
             const string jsonReq = "";
             var url = PortalUrlBuilder.GetUrl(PortalUrlBuilder.PortalUrls.Logout);
-            // No authorization header is passed, so the portal cannot tell which session from this
-            // call alone.
-            var requestResults = HttpUtils.ExecutePOSTRequestWithTimeout(url, jsonReq, null, LibSettings.HttpTimeoutSec);
+            var requestResults = HttpUtils.ExecutePOSTRequestWithTimeout(url, jsonReq, LibCache.SessionToken.ToString(), LibSettings.HttpTimeoutSec);
             if (requestResults.Exc != null)
                 OnFeedback(FeedbackEventType.Err, requestResults.Exc.Message);
+            else
+                LibCache.SessionToken = null;
 
             //If there is no content from the respond, it is successful
             OnRequestComplete(requestResults.StatusCode, "");

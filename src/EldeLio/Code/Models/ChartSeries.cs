@@ -1,9 +1,0 @@
-namespace EldeLio.Code.Models
-{
-	/// <summary>
-	/// Declares no members, so it carries no data.
-	/// </summary>
-	internal class ChartSeries
-	{
-	}
-}

@@ -1,6 +1,0 @@
-namespace EldeLio.Code.Models.RptObjects
-{
-    internal class OrgStatusSPointGridItemReadRequest
-    {
-    }
-}

@@ -1,6 +1,0 @@
-namespace EldeLio.Code.Models.SrcObjects
-{
-    internal class GatewayTimeGapGridItem
-    {
-    }
-}

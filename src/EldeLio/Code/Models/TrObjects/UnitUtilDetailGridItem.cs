@@ -1,9 +1,0 @@
-namespace EldeLio.Code.Models.TrObjects
-{
-    /// <summary>
-    /// Declares no members, so it carries no data.
-    /// </summary>
-    internal class UnitUtilDetailGridItem
-    {
-    }
-}

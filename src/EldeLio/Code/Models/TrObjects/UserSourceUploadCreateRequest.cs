@@ -1,9 +1,0 @@
-namespace EldeLio.Code.Models.TrObjects
-{
-    /// <summary>
-    /// Declares no members, so a request built from it sends no fields.
-    /// </summary>
-    internal class UserSourceUploadCreateRequest
-    {
-    }
-}

@@ -1,0 +1,6 @@
+namespace EldeLio.Models.AdminObjects
+{
+    public class DeviceConfigLogCreateResponseData
+    {
+    }
+}

@@ -1,0 +1,9 @@
+namespace EldeLio.Models.AdminObjects
+{
+    public enum HBContainerType
+    {
+        Account,
+        Entity,
+        Unit
+    }
+}

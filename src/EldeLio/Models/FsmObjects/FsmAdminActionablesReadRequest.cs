@@ -1,0 +1,6 @@
+namespace EldeLio.Models.FsmObjects
+{
+    public class FsmAdminActionablesReadRequest
+    {
+    }
+}

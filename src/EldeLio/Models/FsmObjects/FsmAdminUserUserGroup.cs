@@ -1,0 +1,7 @@
+namespace EldeLio.Models.FsmObjects
+{
+    public class FsmAdminUserUserGroup
+    {
+        public long UserGroupPKey { get; set; }
+    }
+}

@@ -1,0 +1,7 @@
+namespace EldeLio.Models.RptObjects
+{
+    public class GPDetails
+    {
+        public GatewayState GWState { get; set; }
+    }
+}

@@ -1,0 +1,13 @@
+namespace EldeLio.Models.RptObjects
+{
+    public class GatewayState
+    {
+        public enum EStateForProcessing
+        {
+            Reporting,
+            NotReporting
+        }
+
+        public EStateForProcessing ReportingStateForProcessing { get; set; }
+    }
+}

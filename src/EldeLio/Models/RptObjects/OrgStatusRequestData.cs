@@ -1,0 +1,7 @@
+namespace EldeLio.Models.RptObjects
+{
+    public class OrgStatusRequestData
+    {
+        public long OrgID { get; set; }
+    }
+}

@@ -1,0 +1,11 @@
+namespace EldeLio.Models.RptObjects
+{
+    public class SPSampleTemperature
+    {
+        public enum ESampleSourceType
+        {
+            ProbeBLE,
+            Manual
+        }
+    }
+}

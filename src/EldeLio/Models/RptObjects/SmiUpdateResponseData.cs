@@ -1,0 +1,6 @@
+namespace EldeLio.Models.RptObjects
+{
+    public class SmiUpdateResponseData
+    {
+    }
+}

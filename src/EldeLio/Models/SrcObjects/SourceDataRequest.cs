@@ -1,0 +1,6 @@
+namespace EldeLio.Models.SrcObjects
+{
+    public class SourceDataRequest
+    {
+    }
+}

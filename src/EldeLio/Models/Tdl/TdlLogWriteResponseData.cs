@@ -1,0 +1,6 @@
+namespace EldeLio.Models.Tdl
+{
+    public class TdlLogWriteResponseData
+    {
+    }
+}

@@ -1,0 +1,11 @@
+using EldeLio.Models.AdminObjects;
+
+namespace EldeLio.Models
+{
+    /// <summary>
+    /// Declares no members, so it carries no data.
+    /// </summary>
+    internal class TopSourceDataReadResponse
+    {
+    }
+}

@@ -1,0 +1,6 @@
+namespace EldeLio.Models.TrObjects
+{
+    public class UnitStop
+    {
+    }
+}
