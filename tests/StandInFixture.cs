@@ -8,16 +8,31 @@ using Servers;
 namespace Tests
 {
     /// <summary>
-    /// The loopback stand-in server, started once for a test class on a free port.
+    /// The loopback stand-in server, started once on a free port for the tests that share it.
+    /// The gateway uploads go first to a port where nothing listens, then to the stand-in.
     /// </summary>
     public class StandInFixture : IDisposable
     {
         public StandInServer Server { get; } = new StandInServer(0, Path.Combine(AppContext.BaseDirectory, "standin-data.json"));
 
+        public StandInFixture()
+        {
+            var probe = new System.Net.Sockets.TcpListener(System.Net.IPAddress.Loopback, 0);
+            probe.Start();
+            string deadServer = "http://127.0.0.1:" + ((System.Net.IPEndPoint)probe.LocalEndpoint).Port;
+            probe.Stop();
+            global::EldeLio.Http.LibSettings.GatewayUploadServers = new[] { deadServer, Server.BaseUrl.TrimEnd('/') };
+        }
+
         public void Dispose()
         {
             Server.Dispose();
         }
+    }
+
+    [Xunit.CollectionDefinition("StandIn")]
+    public class StandInCollection : Xunit.ICollectionFixture<StandInFixture>
+    {
     }
 
     public class ProviderResult<T>

@@ -25,6 +25,7 @@ namespace Servers
         private readonly List<IStandInPart> m_parts = new List<IStandInPart>();
 
         public string BaseUrl { get; private set; }
+        public GatewayUploadStandIn GatewayUpload { get; } = new GatewayUploadStandIn();
 
         /// <summary>
         /// Starts on 127.0.0.1:port (a free port when port is 0) with the data file's sections.
@@ -40,6 +41,7 @@ namespace Servers
             }
             JObject data = JObject.Parse(File.ReadAllText(dataFile));
             m_parts.Add(new PortalStandIn((JObject)data["portal"]));
+            m_parts.Add(GatewayUpload);
             BaseUrl = "http://127.0.0.1:" + port + "/";
             m_listener.Prefixes.Add(BaseUrl);
             m_listener.Start();

@@ -16,8 +16,8 @@ using static Tests.ProviderRun;
 
 namespace Tests.EldeLio
 {
-    [Collection("Portal")]
-    public class ProviderTests : IClassFixture<StandInFixture>
+    [Collection("StandIn")]
+    public class ProviderTests
     {
         public ProviderTests(StandInFixture fixture)
         {

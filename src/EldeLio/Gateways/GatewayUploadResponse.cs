@@ -115,9 +115,7 @@ namespace EldeLio.Gateways
                                 }
                                 break;
                             case (int) GrKeys.Src:
-                                // Strict greater-than, so an 8-byte id that ends exactly at the
-                                // end of the reply is skipped.
-                                if (resp.Length > ip+8)
+                                if (resp.Length >= ip+8)
                                 {
                                     RecordID= BinUtils.PayloadBytesToUInt64(resp, ip);
                                     sb.Append(", srcid=").Append(RecordID);

@@ -19,7 +19,10 @@ namespace EldeLio.Gateways
 
         static GatewayUploadUtils()
         {
-            m_gateways= new List<string>{"http://gateway-one.example", "http://gateway-two.example"};
+            // LibSettings.GatewayUploadServers, when set, replaces the built-in servers.
+            m_gateways= LibSettings.GatewayUploadServers != null
+                ? new List<string>(LibSettings.GatewayUploadServers)
+                : new List<string>{"http://gateway-one.example", "http://gateway-two.example"};
             m_crrGateway= 0;
         }
 
@@ -94,7 +97,7 @@ namespace EldeLio.Gateways
         /// Appends a 4-byte additive checksum to data. On failure it retries once on the next
         /// gateway. Exceptions are logged, and the last parsed reply, or an empty one, is returned.
         /// </summary>
-        public static async Task<GatewayUploadResponse> SendCollectedData(byte[] data, long gatewayId, string codeVersion, bool isDownload, string forcedName)
+        public static async Task<GatewayUploadResponse> SendCollectedData(byte[] data, long gatewayId, string codeVersion, bool isDownload, string forcedName= null)
         {
             GatewayUploadResponse gur= new GatewayUploadResponse(null);
 

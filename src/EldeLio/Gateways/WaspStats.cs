@@ -94,7 +94,7 @@ namespace EldeLio.Gateways
             uint crrClock= (uint) Environment.TickCount;
             BinUtils.UInt32ToPayloadBytes(crrClock, bff, 4);
             // Seconds since ResetStats, capped at 65535 to fit the 2-byte field at offset 8.
-            uint fromLast= (uint) ((crrClock - m_lastClock) / 1000);
+            uint fromLast= (crrClock - (uint) m_lastClock) / 1000;
             var abs= (ushort) (fromLast > ushort.MaxValue ? ushort.MaxValue : fromLast);
             BinUtils.UInt16ToPayloadBytes(abs, bff, 8);
 

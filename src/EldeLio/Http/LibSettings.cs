@@ -13,6 +13,11 @@ namespace EldeLio.Http
         /// Session length asked of the portal at sign-in; -1 asks for none.
         /// </summary>
         public static int SessionExpirationMins { get; set; } = -1;
+        /// <summary>
+        /// Gateway upload servers, read when the upload code first runs; null keeps its built-in
+        /// list.
+        /// </summary>
+        public static string[] GatewayUploadServers { get; set; }
     }
 
     /// <summary>
