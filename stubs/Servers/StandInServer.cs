@@ -41,6 +41,7 @@ namespace Servers
             }
             JObject data = JObject.Parse(File.ReadAllText(dataFile));
             m_parts.Add(new PortalStandIn((JObject)data["portal"]));
+            m_parts.Add(new Obnolia2StandIn((JObject)data["obnolia2"]));
             m_parts.Add(GatewayUpload);
             BaseUrl = "http://127.0.0.1:" + port + "/";
             m_listener.Prefixes.Add(BaseUrl);

@@ -26,7 +26,7 @@ namespace ZalveRix.Obnolia2
         {
             // Inverse of the conversion above: 1,700,000,000 epoch seconds becomes
             // 1,700,000,000,000 millis, so sub-second parts are always zero.
-            return Epoch.UTCToEpoch(localTime.ToUniversalTime()) * 1000;
+            return (long)Epoch.UTCToEpoch(localTime.ToUniversalTime()) * 1000;
         }
 
        

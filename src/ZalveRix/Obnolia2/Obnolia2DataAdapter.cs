@@ -105,9 +105,7 @@ namespace ZalveRix.Obnolia2
                     }
                     else
                     {
-                        // This message prints the whole status object rather than its StatusCode,
-                        // unlike the other branches.
-                        ShowError($"Request error. Status: {response1.status}, {response1.status.ErrorMessage}");
+                        ShowError($"Request error. Status: {response1.status.StatusCode}, {response1.status.ErrorMessage}");
                     }
                 }
                 else
@@ -217,7 +215,7 @@ namespace ZalveRix.Obnolia2
                 if (response.data != null)
                 {
                     ShowFeedback("Routine status: " + (response.data as Obnolia2DailyRoutine).status);
-                    ShowFeedback($"Number of tasks: {(response.data as Obnolia2DailyRoutine).tasks.Count}");
+                    ShowFeedback($"Number of tasks: {(response.data as Obnolia2DailyRoutine).tasks?.Count ?? 0}");
                 }
                 else
                 {

@@ -17,6 +17,11 @@ namespace ZalveRix.Obnolia2
             HotLow,
             H12,
             HotCritical,
+            H2,
+            H2xH4,
+            H4,
+            H24,
+            FAC,
         }
 
         public string cd { get; set; }
@@ -50,6 +55,16 @@ namespace ZalveRix.Obnolia2
                     return Obnolia2HoldingProfile.ECode.H12;
                 case "H_CR":
                     return Obnolia2HoldingProfile.ECode.HotCritical;
+                case "H_2":
+                    return Obnolia2HoldingProfile.ECode.H2;
+                case "H_2X4":
+                    return Obnolia2HoldingProfile.ECode.H2xH4;
+                case "H_4":
+                    return Obnolia2HoldingProfile.ECode.H4;
+                case "H_24":
+                    return Obnolia2HoldingProfile.ECode.H24;
+                case "FAC":
+                    return Obnolia2HoldingProfile.ECode.FAC;
                 default:
                     return ECode.Other;
             }
