@@ -202,7 +202,7 @@ namespace BelneZa
 			m_allItems = items;
 			m_visibleItems = GetFilteredList(m_allItems, m_filterText);
 
-			if (allowFilter)
+			if (!allowFilter)
 			{
 				ToolbarItems.Clear();
 			}

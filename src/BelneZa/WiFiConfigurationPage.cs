@@ -4,6 +4,7 @@ using System.Threading.Tasks;
 using EldeLio.AppUtils;
 using EldeLio.HbUtils;
 using EldeLio.Utils;
+using Utils = EldeLio.Utils;
 using Xamarin.Forms;
 
 

@@ -2,6 +2,7 @@ using System;
 using EldeLio.AppUtils;
 using EldeLio.HbUtils;
 using EldeLio.Utils;
+using Utils = EldeLio.Utils;
 using System.Collections.ObjectModel;
 using Xamarin.Forms;
 

@@ -1,4 +1,3 @@
-using BelneZa.Resources;
 using Xamarin.Forms;
 
 namespace BelneZa.Controls

@@ -199,14 +199,14 @@ namespace BelneZa.UI
                     var request = child.Measure(width, height);
                     var childWidth = request.Request.Width;
                     var childHeight = request.Request.Height;
-                    maxItemHeight = Math.Max(maxItemHeight, childWidth);
 
-                    if (yPos + childHeight > height)
+                    if (yPos + childHeight > height + y)
                     {
                         yPos = y;
                         xPos += maxItemHeight + SpacingX;
                         maxItemHeight = 0;
                     }
+                    maxItemHeight = Math.Max(maxItemHeight, childWidth);
 
                     var rectangle = new Rectangle(xPos, yPos, childWidth, childHeight);
                     LayoutChildIntoBoundingRegion(child, rectangle);
@@ -224,7 +224,6 @@ namespace BelneZa.UI
                     var request = child.Measure(width, height);
                     var childWidth = request.Request.Width;
                     var childHeight = request.Request.Height;
-                    maxItemHeight = Math.Max(maxItemHeight, childHeight);
 
                     // The right edge is width + x because xPos starts at x, not at 0.
                     if (xPos + childWidth > width + x)
@@ -235,6 +234,7 @@ namespace BelneZa.UI
                         // it is placed in.
                         maxItemHeight = 0;
                     }
+                    maxItemHeight = Math.Max(maxItemHeight, childHeight);
 
                     var rectangle = new Rectangle(xPos, yPos, childWidth, childHeight);
                     LayoutChildIntoBoundingRegion(child, rectangle);

@@ -1,0 +1,87 @@
+using System;
+using System.IO;
+using System.Linq;
+using System.Text.RegularExpressions;
+using System.Threading;
+using Xamarin.Forms;
+using Xamarin.Forms.Platform.Android;
+using Xunit;
+
+namespace Tests
+{
+    /// <summary>
+    /// Drives pages on the console screen as a user would: commands in, screen text out.
+    /// </summary>
+    public static class Ui
+    {
+        private static readonly object s_lock = new object();
+        private static ConsoleScreen s_screen;
+
+        public static StringWriter Log { get; } = new StringWriter();
+
+        public static ConsoleScreen Screen
+        {
+            get
+            {
+                lock (s_lock)
+                {
+                    if (s_screen == null)
+                    {
+                        Environment.SetEnvironmentVariable("XDG_DATA_HOME", Path.Combine(Path.GetTempPath(), "valvotec-tests-" + Environment.ProcessId));
+                        s_screen = new ConsoleScreen(TextWriter.Synchronized(Log));
+                        s_screen.Invoke(() =>
+                        {
+                            var activity = new Android.App.Activity();
+                            Forms.Init(activity, null);
+                            Acr.UserDialogs.UserDialogs.Init(activity);
+                        });
+                    }
+                    return s_screen;
+                }
+            }
+        }
+
+        public static T Open<T>(T page) where T : Page
+        {
+            Screen.Invoke(() => Screen.Load(new Application { MainPage = new NavigationPage(page) }));
+            Screen.WaitIdle();
+            return page;
+        }
+
+        public static void Do(string line)
+        {
+            Screen.Enter(line);
+            Screen.WaitIdle();
+        }
+
+        public static string Text
+        {
+            get { return Screen.Render(); }
+        }
+
+        /// <summary>
+        /// The number the screen gives the first line that holds the text.
+        /// </summary>
+        public static int Num(string text)
+        {
+            string screen = Text;
+            var line = screen.Split('\n').FirstOrDefault(l => l.Contains(text) && Regex.IsMatch(l, @"^\s*\[\d+\]"));
+            Assert.True(line != null, "No numbered '" + text + "' on\n" + screen);
+            return int.Parse(Regex.Match(line, @"\[(\d+)\]").Groups[1].Value);
+        }
+
+        public static void Tap(string text)
+        {
+            Do("tap " + Num(text));
+        }
+
+        /// <summary>
+        /// Waits until the page or the waiting dialog shows the text.
+        /// </summary>
+        public static void WaitFor(string text, int timeoutMs = 10000)
+        {
+            if (!SpinWait.SpinUntil(() => Text.Contains(text) || (Screen.DialogText ?? "").Contains(text), timeoutMs))
+                Assert.Fail("'" + text + "' not shown; screen:\n" + Text + "\ndialog:\n" + Screen.DialogText);
+        }
+    }
+}
