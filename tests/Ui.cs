@@ -85,3 +85,21 @@ namespace Tests
         }
     }
 }
+
+namespace Tests
+{
+    /// <summary>
+    /// The simulated Bluetooth stack with the devices of its data file, fresh for each test and
+    /// running twenty times faster.
+    /// </summary>
+    public static class Bt
+    {
+        public static Ble.SimulatedCentral Setup()
+        {
+            Assert.NotNull(Ui.Screen);
+            var central = Ble.SimulatedBle.Setup(System.IO.Path.Combine(AppContext.BaseDirectory, "ble-devices.json"));
+            central.TimeScale = 0.05;
+            return central;
+        }
+    }
+}

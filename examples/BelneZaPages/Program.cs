@@ -2,11 +2,12 @@ using System;
 using System.Collections.Generic;
 using BelneZa;
 using EldeLio.HbUtils;
+using EldeLio.TempProbe;
 using Xamarin.Forms;
 using Xamarin.Forms.Platform.Android;
 
 // Opens one of BelneZa's pages on the console screen, as a calling program would.
-// Usage: BelneZaPages checklist|dhcp|hires|webview
+// Usage: BelneZaPages checklist|dhcp|hires|webview|probe|smartprobe|quality
 static class Program
 {
     static Page Open(string name)
@@ -31,6 +32,19 @@ static class Program
             return hiRes;
         case "webview":
             return new BelneZa.UI.WebviewPage("Help", "file:///usr/share/doc/");
+        case "probe":
+        case "smartprobe":
+            var probe = new TempProbeBnPage(new TempProbeParameters
+            {
+                ProbeType = name == "probe" ? ETempProbeType.SafeTempsKTypeAdvert : ETempProbeType.SmartKType,
+                ProductName = "Chicken salad", MinTemperature = 0, MaxTemperature = 5, AllowManualInput = true, ShowBattery = true,
+            });
+            probe.Complete += (s, e) => ConsoleScreen.Current.Notice($"{e.Accepted}: {e.Temperature} °C from {e.ProbeAddress:X12}");
+            return probe;
+        case "quality":
+            var quality = new BleQualityTestPage(new TempProbeParameters { ShowBattery = true });
+            quality.Complete += (s, e) => ConsoleScreen.Current.Notice($"{e.Accepted}");
+            return quality;
         default:
             return null;
         }
@@ -44,6 +58,7 @@ static class Program
             var activity = new Android.App.Activity();
             Forms.Init(activity, null);
             Acr.UserDialogs.UserDialogs.Init(activity);
+            Ble.SimulatedBle.Setup();
             Page page = Open(args.Length > 0 ? args[0] : "");
             if (page != null)
                 screen.Load(new Application { MainPage = new NavigationPage(page) });
@@ -51,7 +66,7 @@ static class Program
         });
         if (!opened)
         {
-            Console.WriteLine("Usage: BelneZaPages checklist|dhcp|hires|webview");
+            Console.WriteLine("Usage: BelneZaPages checklist|dhcp|hires|webview|probe|smartprobe|quality");
             return 1;
         }
         screen.Run(Console.In);

@@ -41,7 +41,7 @@ namespace BelneZa
 			m_discoveredProbes.Clear();
             m_activeProbe = m_parameters.LastUsedProbe;
 
-			CancelButton.Clicked += AcceptButtonClicked;
+			CancelButton.Clicked += ( s, e ) => TriggerFinishedEvent();
 			ToggleUnitOption.Clicked += ToggleTempUnitsOptionClicked;
 			ProbeButton.Clicked += SelectNextProbeClicked;
 			TestStatusLabel.Text = Xlt.M( "BLETEST_WAITING", "Waiting for probe" ) + "...";

@@ -30,7 +30,8 @@ namespace BelneZa
 
 		~HbConnectAgent ()
 		{
-			m_ble.DeviceConnected -= HandleDeviceConnected;
+			if (m_ble != null)
+				m_ble.DeviceConnected -= HandleDeviceConnected;
 		}
 
 		/// <summary>
@@ -104,7 +105,8 @@ namespace BelneZa
 		{
 			// Unsubscribes and disarms before raising Completed, so a later DeviceConnected is no
 			// longer handled by this agent.
-			m_ble.DeviceConnected -= HandleDeviceConnected;
+			if (m_ble != null)
+				m_ble.DeviceConnected -= HandleDeviceConnected;
 			m_watchdog?.Disarm ();
 			Completed (this, new ConnectEventArgs (success, device));
 		}

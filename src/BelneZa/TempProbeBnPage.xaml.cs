@@ -106,6 +106,8 @@ namespace BelneZa
             {
                 m_ble?.BeginScanningForDevices();
             }
+            if (m_ble == null)
+                ShowStatus(Xlt.M("MSG_NO_BLE", "Bluetooth is not available"));
             m_firstAppearing = false;
         }
 
@@ -252,7 +254,7 @@ namespace BelneZa
             // ActivateProbe re-arm m_firstTemperature.
             if (m_firstTemperature)
             {
-                if (m_ble.GetConnectedDeviceClass() == EBleDevClass.TAProbe)
+                if (m_ble?.GetConnectedDeviceClass() == EBleDevClass.TAProbe)
                 {
                     var response = await m_ble.ReadCharacteristic(m_ble.TAProbe.ChrBattery);
                     // An empty or null response leaves the battery value from the reading
@@ -336,7 +338,7 @@ namespace BelneZa
 
         private void KeepProbeAlive()
         {
-            if (m_ble.GetConnectedDeviceClass() == EBleDevClass.TAProbe)
+            if (m_ble?.GetConnectedDeviceClass() == EBleDevClass.TAProbe)
             {
                 m_ble.TAProbe.KeepAlive();
             }
@@ -344,7 +346,7 @@ namespace BelneZa
 
         private void SignalTempStateOnProbe(bool active, TemperatureUtils.EThermalState state)
         {
-            if (m_ble.GetConnectedDeviceClass() == EBleDevClass.TAProbe)
+            if (m_ble?.GetConnectedDeviceClass() == EBleDevClass.TAProbe)
             {
                 TimeSpan sinceLastSignaled = DateTime.Now - m_lastSignaledTimestamp;
                 // This throttles probe signalling to a change of state or more than 3 seconds
@@ -508,6 +510,8 @@ namespace BelneZa
                 this.InvalidateMeasure();
             }
             ProductNameLabel.Text = m_parameters.ProductName;
+            CalibrationLabel.Text = m_parameters.CalibrationText;
+            CalibrationLabel.IsVisible = !string.IsNullOrEmpty(m_parameters.CalibrationText);
         }
 
         private void ShowProbeInfo()

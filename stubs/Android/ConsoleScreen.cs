@@ -41,6 +41,9 @@ namespace Xamarin.Forms.Platform.Android
         private Application m_app;
         private Page m_shownPage;
         private string m_lastScreen = string.Empty;
+        private static readonly TimeSpan MinPrintInterval = TimeSpan.FromSeconds(1);
+        private DateTime m_shownAt;
+        private bool m_refreshPending;
 
         public static ConsoleScreen Current { get; private set; }
 
@@ -156,8 +159,19 @@ namespace Xamarin.Forms.Platform.Android
         /// </summary>
         public void Load(Application application)
         {
+            // The new application replaces the old one's page and dialogs.
+            m_shownPage?.SendDisappearing();
+            m_shownPage = null;
+            m_dialogs.Clear();
             m_app = application;
             Application.Current = application;
+            if (application.MainPage is NavigationPage navigation)
+            {
+                // Pages appear and disappear as the stack changes, as on a device.
+                navigation.Pushed += (s, e) => UpdateShownPage();
+                navigation.Popped += (s, e) => UpdateShownPage();
+                navigation.PoppedToRoot += (s, e) => UpdateShownPage();
+            }
             application.SendStart();
             Refresh();
         }
@@ -328,6 +342,23 @@ namespace Xamarin.Forms.Platform.Android
         /// </summary>
         private void Refresh()
         {
+            UpdateShownPage();
+            string text = Render();
+            if (text == m_lastScreen || m_dialogs.Count > 0)
+                return;
+            // A page that changes all the time (a scan status, say) is printed once a second.
+            TimeSpan sinceShown = DateTime.UtcNow - m_shownAt;
+            if (sinceShown >= MinPrintInterval)
+                Show();
+            else if (!m_refreshPending)
+            {
+                m_refreshPending = true;
+                new Timer(_ => Post(() => { m_refreshPending = false; Refresh(); })).Change(MinPrintInterval - sinceShown, Timeout.InfiniteTimeSpan);
+            }
+        }
+
+        private void UpdateShownPage()
+        {
             Page page = CurrentPage();
             if (page != m_shownPage)
             {
@@ -340,13 +371,11 @@ namespace Xamarin.Forms.Platform.Android
                     page.SendAppearing();
                 }
             }
-            string text = Render();
-            if (text != m_lastScreen && m_dialogs.Count == 0)
-                Show();
         }
 
         private void Show()
         {
+            m_shownAt = DateTime.UtcNow;
             m_lastScreen = Render();
             Text = m_lastScreen;
             Write(m_lastScreen);

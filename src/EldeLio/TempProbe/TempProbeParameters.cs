@@ -25,6 +25,10 @@ namespace EldeLio.TempProbe
         public string ProductName { get; set; }
         public string ProductImageSource { get; set; }
         public byte[] ProductImageBytes { get; set; }
+        /// <summary>
+        /// Shown on the probe page when it is used for a calibration check.
+        /// </summary>
+        public string CalibrationText { get; set; }
         public Color ColorTempOk { get; set; } = Color.Green;
         public Color ColorTempTooHot { get; set; } = Color.Red;
         public Color ColorTempTooCold { get; set; } = Color.Blue;
