@@ -7,7 +7,7 @@ using Xamarin.Forms;
 using Xamarin.Forms.Platform.Android;
 
 // Opens one of BelneZa's pages on the console screen, as a calling program would.
-// Usage: BelneZaPages checklist|dhcp|hires|webview|probe|smartprobe|quality
+// Usage: BelneZaPages checklist|dhcp|hires|webview|probe|smartprobe|quality|wifi
 static class Program
 {
     static Page Open(string name)
@@ -41,6 +41,8 @@ static class Program
             });
             probe.Complete += (s, e) => ConsoleScreen.Current.Notice($"{e.Accepted}: {e.Temperature} °C from {e.ProbeAddress:X12}");
             return probe;
+        case "wifi":
+            return new WiFiConfigurationPage(0x0A1B2C3D4E5F);
         case "quality":
             var quality = new BleQualityTestPage(new TempProbeParameters { ShowBattery = true });
             quality.Complete += (s, e) => ConsoleScreen.Current.Notice($"{e.Accepted}");
@@ -66,7 +68,7 @@ static class Program
         });
         if (!opened)
         {
-            Console.WriteLine("Usage: BelneZaPages checklist|dhcp|hires|webview|probe|smartprobe|quality");
+            Console.WriteLine("Usage: BelneZaPages checklist|dhcp|hires|webview|probe|smartprobe|quality|wifi");
             return 1;
         }
         screen.Run(Console.In);

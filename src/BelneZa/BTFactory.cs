@@ -97,5 +97,24 @@ namespace BelneZa
         /// %, 0 when not reported.
         /// </summary>
         public int Battery { get; set; }
+        public int VersionMajor { get; private set; }
+        public int VersionMinor { get; private set; }
+        public int VersionBuild { get; private set; }
+
+        /// <summary>
+        /// Reads the firmware version a device answers with: [major, minor, build (16-bit, little
+        /// endian)] from the offset on.
+        /// </summary>
+        public void ParseDeviceVersion(byte[] data, int offset)
+        {
+            VersionMajor = data[offset];
+            VersionMinor = data[offset + 1];
+            VersionBuild = EldeLio.Utils.BinUtils.PayloadBytesToUInt16(data, offset + 2);
+        }
+
+        public string GetVersionString(bool withBuild)
+        {
+            return VersionMajor + "." + VersionMinor + (withBuild ? "." + VersionBuild : string.Empty);
+        }
     }
 }

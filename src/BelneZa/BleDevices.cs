@@ -13,7 +13,8 @@ namespace BelneZa
     ///   [0x02, light] with light 0 off, 1 pass, 2 too cold, 3 too hot.
     /// - IR temperature gun notification: [0-1] temperature.
     /// - HB sensor command channel: a command is [target, command, data…]; its response is
-    ///   [target, command, status, payload…].
+    ///   [target, command, status, payload…], except a data chunk (command 34), which is answered
+    ///   with 20 bytes of recorded data.
     /// The platform subclasses them to carry the bytes.
     /// </summary>
     public abstract class BleDevice

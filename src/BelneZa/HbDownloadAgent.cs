@@ -99,6 +99,7 @@ namespace BelneZa
         {
             m_downloadDays = (days > 0) ? days : 14;
             m_forcedDownload = forcedDownload;
+            m_byteBuffer = null;
 
             if (m_ble != null)
             {

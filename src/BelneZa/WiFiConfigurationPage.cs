@@ -391,7 +391,7 @@ namespace BelneZa {
                         string error;
                         if (m_ble.StartAdvertising(packetDesc, out error)) {
                             AddLogLine($" >> [{loggedPacket}]");
-                            string info = m_packets[m_packetToSend].PacketName;
+                            string info = m_sendStep == EAdvertisingStep.Header ? Utils.Xlt.M("GW_CFG_HEADER", "Configuration start") : m_packets[m_packetToSend].PacketName;
                             if (m_sendStep == EAdvertisingStep.Packet) {
                                 info += $" {m_packetToSend + 1}/{m_packets.Count}";
                             }

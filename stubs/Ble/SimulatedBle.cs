@@ -51,6 +51,25 @@ namespace Ble
         public int Light { get; set; }
         [JsonIgnore]
         public List<byte[]> Commands { get; } = new List<byte[]>();
+        /// <summary>
+        /// HB sensor: its firmware version and the data it has recorded.
+        /// </summary>
+        public int VersionMajor { get; set; }
+        public int VersionMinor { get; set; }
+        public int VersionBuild { get; set; }
+        public byte[] Recording { get; set; } = new byte[0];
+        [JsonIgnore]
+        public int ReadPosition { get; set; }
+    }
+
+    /// <summary>
+    /// An advertisement the phone sent, and for how long.
+    /// </summary>
+    public class Advertisement
+    {
+        public string Payload { get; set; }
+        public DateTime Started { get; set; }
+        public TimeSpan Duration { get; set; }
     }
 
     public class BleData
@@ -62,6 +81,7 @@ namespace Ble
     public static class SimulatedBle
     {
         public static SimulatedCentral Central { get; private set; }
+        public static SimulatedPeripheral Peripheral { get; private set; }
 
         /// <summary>
         /// Loads the devices (from ble-devices.json beside the program when no file is given) and
@@ -73,9 +93,12 @@ namespace Ble
             if (Central == null)
             {
                 Central = new SimulatedCentral();
+                Peripheral = new SimulatedPeripheral();
                 DependencyService.RegisterSingleton<IBTCentralInterface>(Central);
+                DependencyService.RegisterSingleton<IBTPeripheralInterface>(Peripheral);
             }
             Central.Load(data);
+            Peripheral.Load(data);
             return Central;
         }
     }
@@ -87,6 +110,7 @@ namespace Ble
         private CancellationTokenSource m_scan;
         private CancellationTokenSource m_notify;
         private SimulatedDevice m_connected;
+        private BNDevice m_connectedDevice;
         private int m_window;
 
         public event EventHandler<FeedbackEventArgs> Feedback = (a, b) => { };
@@ -124,7 +148,7 @@ namespace Ble
 
         public BNDevice ConnectedDevice
         {
-            get { return m_connected == null ? null : ToBNDevice(m_connected); }
+            get { return m_connected == null ? null : m_connectedDevice; }
         }
 
         public SimulatedDevice ConnectedSimulatedDevice
@@ -204,7 +228,12 @@ namespace Ble
             Task.Run(async () =>
             {
                 await Task.Delay(Ms(200));
-                var target = BluetoothOn ? m_devices.FirstOrDefault(d => d.Address == device.Address && d.Kind != EDeviceKind.TempProbe && d.Kind != EDeviceKind.Other) : null;
+                var inRange = m_devices.FirstOrDefault(d => d.Address == device.Address);
+                // A device out of range never answers; the caller's time-out ends the attempt.
+                if (inRange == null && BluetoothOn)
+                    return;
+                var target = BluetoothOn && inRange.Kind != EDeviceKind.TempProbe && inRange.Kind != EDeviceKind.Other ? inRange : null;
+                m_connectedDevice = device;
                 m_connected = target;
                 Raise(() => DeviceConnected(this, new DeviceConnectedEventArgs(device, target != null)));
             });
@@ -302,7 +331,48 @@ namespace Ble
             device.Commands.Add(command);
             if (kind == EDeviceKind.TAProbe && command[0] == BleDevTAProbe.CmdSignalState)
                 device.Light = command[1];
+            if (kind == EDeviceKind.HBSensor)
+                Task.Run(async () => { await Task.Delay(Ms(20)); Respond(SensorAnswer(device, command)); });
             return true;
+        }
+
+        /// <summary>
+        /// The HB sensor's answers: tag id (3), version (9), download init with the size or
+        /// status 5 for no data (30, 31), 20-byte data chunks (34), acknowledge (35), erase (36).
+        /// </summary>
+        private static byte[] SensorAnswer(SimulatedDevice device, byte[] command)
+        {
+            var payload = new List<byte>();
+            byte status = 0;
+            switch (command[1])
+            {
+            case 3:
+                for (int i = 5; i >= 0; i--)
+                    payload.Add((byte)(device.Address >> (8 * i)));
+                break;
+            case 9:
+                payload.AddRange(new[] { (byte)device.VersionMajor, (byte)device.VersionMinor, (byte)device.VersionBuild, (byte)(device.VersionBuild >> 8) });
+                break;
+            case 30:
+            case 31:
+                device.ReadPosition = 0;
+                if (device.Recording.Length == 0)
+                    status = 5;
+                else
+                    payload.AddRange(BitConverter.GetBytes((uint)device.Recording.Length));
+                break;
+            case 34:
+                var chunk = new byte[20];
+                Array.Copy(device.Recording, device.ReadPosition, chunk, 0, Math.Max(0, Math.Min(20, device.Recording.Length - device.ReadPosition)));
+                device.ReadPosition += 20;
+                return chunk;
+            case 36:
+                device.Recording = new byte[0];
+                break;
+            }
+            var answer = new List<byte> { command[0], command[1], status };
+            answer.AddRange(payload);
+            return answer.ToArray();
         }
 
         private class SmartProbeChannel : BleDevFtSmartProbe
@@ -327,6 +397,49 @@ namespace Ble
             public SensorChannel(SimulatedCentral central) { m_central = central; }
             public override bool Subscribe() { return m_central.ConnectedSimulatedDevice?.Kind == EDeviceKind.HBSensor; }
             protected override bool Write(byte[] command) { return m_central.Command(EDeviceKind.HBSensor, command); }
+        }
+    }
+
+    /// <summary>
+    /// The phone advertising as a peripheral: it keeps every advertisement and how long it ran.
+    /// </summary>
+    public class SimulatedPeripheral : IBTPeripheralInterface
+    {
+        private Advertisement m_current;
+
+        public bool BluetoothOn { get; set; } = true;
+        public List<Advertisement> Advertisements { get; } = new List<Advertisement>();
+
+        internal void Load(BleData data)
+        {
+            StopAdvertising();
+            BluetoothOn = data.BluetoothOn;
+            lock (Advertisements)
+                Advertisements.Clear();
+        }
+
+        public bool IsBluetoothPoweredOn()
+        {
+            return BluetoothOn;
+        }
+
+        public bool StartAdvertising(string payload, out string error)
+        {
+            StopAdvertising();
+            error = BluetoothOn ? null : "Bluetooth is off";
+            if (!BluetoothOn)
+                return false;
+            m_current = new Advertisement { Payload = payload, Started = DateTime.UtcNow };
+            lock (Advertisements)
+                Advertisements.Add(m_current);
+            return true;
+        }
+
+        public void StopAdvertising()
+        {
+            if (m_current != null)
+                m_current.Duration = DateTime.UtcNow - m_current.Started;
+            m_current = null;
         }
     }
 }

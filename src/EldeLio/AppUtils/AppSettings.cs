@@ -1,4 +1,5 @@
 using System.Collections.Generic;
+using EldeLio.HbUtils;
 using EldeLio.Models.AdminObjects;
 using EldeLio.TempProbe;
 
@@ -26,6 +27,10 @@ namespace EldeLio.AppUtils
         /// This device's own 6-byte address, sent in upload headers.
         /// </summary>
         public long LocalAddress { get; set; }
+        /// <summary>
+        /// The Wi-Fi settings last sent to a gateway.
+        /// </summary>
+        public WaspFullSettings BtWaspFullSettings { get; set; } = new WaspFullSettings();
         public Dictionary<string, string> CustomSettings { get; set; } = new Dictionary<string, string>();
 
         public string GetCustomSettings(string key, string defaultValue)
