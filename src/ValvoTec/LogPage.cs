@@ -634,6 +634,7 @@ namespace ValvoTec
       if (m_isDirty)
       {
         await UploadEntries();
+        UpdateUi();
       }
 
       if (m_isDirty)

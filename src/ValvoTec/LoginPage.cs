@@ -709,9 +709,8 @@ namespace ValvoTec
             if (this.m_rememberMeCheckbox.IsToggled)
             {
                 this.m_userNameField.Text = AppCache.Settings.UserName;
-                // SaveSettings stores the password as the result of EncryptString, and that stored
-                // value is written into the field as it is.
-                this.m_passwordField.Text = AppCache.Settings.Password;
+                // SaveSettings stores the password encrypted, so it is decrypted for the field.
+                this.m_passwordField.Text = CryptUtils.DecryptString(AppCache.Settings.Password);
             }
             else
             {

@@ -41,8 +41,13 @@ namespace ValvoTec {
       }
     }
 
+    /// <summary>
+    /// The setting VALVOTEC_OBNOLIA2_URL, when the environment holds it, points the app at that
+    /// host (a test server on this machine) whatever the chosen environment.
+    /// </summary>
     public static string GetEnvironmentBaseUrl() {
-      return Obnolia2Environment.GetEnvironmentBaseUrl( Obnolia2DataUtils.GetApiEnvironment());
+      return Environment.GetEnvironmentVariable("VALVOTEC_OBNOLIA2_URL")
+        ?? Obnolia2Environment.GetEnvironmentBaseUrl( Obnolia2DataUtils.GetApiEnvironment());
     }
 
     public async static Task<Obnolia2TemperatureLog> MarkLogInProgress(Obnolia2DataAdapter dataAdapter) {

@@ -1,20 +1,10 @@
 using System;
 using EldeLio.AppUtils;
-using EldeLio.Models.Partner;
 using EldeLio.Utils;
 using Android;
 using Android.Content;
 using Android.Content.PM;
-using Android.Database;
-using Android.Net;
 using Android.OS;
-using Android.Provider;
-using Android.Util;
-using Android.Widget;
-using Java.Lang;
-using Android.Hardware.Fingerprints;
-using Java.Security;
-using Javax.Crypto;
 
 
 namespace ValvoTec {

@@ -228,10 +228,11 @@ namespace Xamarin.Forms.Platform.Android
             if (m_dialogs.Count > 0)
             {
                 Dialog dialog = m_dialogs.Dequeue();
+                bool waiting = m_dialogs.Count > 0;
                 dialog.Answer(line);
-                if (m_dialogs.Count > 0)
+                if (waiting)
                     Write(m_dialogs.Peek().Text);
-                else
+                else if (m_dialogs.Count == 0)
                     Show();
                 return;
             }

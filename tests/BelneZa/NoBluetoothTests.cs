@@ -43,3 +43,29 @@ namespace Tests.BelneZa
         }
     }
 }
+
+namespace Tests.ValvoTec
+{
+    /// <summary>
+    /// The location permission is kept once answered: this runs first, when it has not been.
+    /// </summary>
+    [Collection("NoBluetooth")]
+    public class LocationPermissionTests : System.IDisposable
+    {
+        private readonly AppRun m_app = new AppRun();
+
+        public void Dispose()
+        {
+            m_app.Dispose();
+        }
+
+        [Fact]
+        public void TheLocationPermissionIsAskedAndARefusalIsReported()
+        {
+            m_app.Start(allowLocation: false);
+            Ui.WaitFor("Location Permission Denied");
+            Ui.Do("1");
+            Ui.WaitFor("App permission to use Bluetooth/Location not granted");
+        }
+    }
+}
