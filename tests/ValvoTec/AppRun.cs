@@ -25,8 +25,9 @@ namespace Tests.ValvoTec
             Environment.SetEnvironmentVariable("VALVOTEC_OBNOLIA2_URL", Server.BaseUrl.TrimEnd('/'));
             if (forgetSettings)
             {
-                string file = Path.Combine(Environment.GetFolderPath(Environment.SpecialFolder.LocalApplicationData), "ValvoTec", "settings.json");
-                File.Delete(file);
+                string file = Path.Combine(Environment.GetFolderPath(Environment.SpecialFolder.LocalApplicationData, Environment.SpecialFolderOption.Create), "ValvoTec", "settings.json");
+                if (File.Exists(file))
+                    File.Delete(file);
                 AppCache.LoadSettings();
             }
             AndroidHost.Program.Launch(Ui.Screen);

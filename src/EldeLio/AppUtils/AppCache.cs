@@ -14,7 +14,7 @@ namespace EldeLio.AppUtils
 
         private static string SettingsFile
         {
-            get { return Path.Combine(Environment.GetFolderPath(Environment.SpecialFolder.LocalApplicationData), "ValvoTec", "settings.json"); }
+            get { return Path.Combine(Environment.GetFolderPath(Environment.SpecialFolder.LocalApplicationData, Environment.SpecialFolderOption.Create), "ValvoTec", "settings.json"); }
         }
 
         /// <summary>
