@@ -44,6 +44,7 @@ namespace Xamarin.Forms.Platform.Android
         private static readonly TimeSpan MinPrintInterval = TimeSpan.FromSeconds(1);
         private DateTime m_shownAt;
         private bool m_refreshPending;
+        private readonly Timer m_refreshTimer;
 
         public static ConsoleScreen Current { get; private set; }
 
@@ -74,6 +75,7 @@ namespace Xamarin.Forms.Platform.Android
         {
             m_out = output;
             Current = this;
+            m_refreshTimer = new Timer(_ => Post(() => { m_refreshPending = false; Refresh(); }));
             m_thread = new Thread(Loop) { IsBackground = true, Name = "UI" };
             m_thread.Start();
             Invoke(() =>
@@ -354,7 +356,7 @@ namespace Xamarin.Forms.Platform.Android
             else if (!m_refreshPending)
             {
                 m_refreshPending = true;
-                new Timer(_ => Post(() => { m_refreshPending = false; Refresh(); })).Change(MinPrintInterval - sinceShown, Timeout.InfiniteTimeSpan);
+                m_refreshTimer.Change(MinPrintInterval - sinceShown, Timeout.InfiniteTimeSpan);
             }
         }
 

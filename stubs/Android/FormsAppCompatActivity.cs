@@ -119,6 +119,11 @@ namespace Xamarin.Forms.Platform.Android
             ConsoleScreen.Current.Notice("Open " + uri);
         }
 
+        /// <summary>
+        /// Running timers are kept here: a timer nothing refers to may be collected and stop.
+        /// </summary>
+        private readonly HashSet<Timer> m_timers = new HashSet<Timer>();
+
         public void StartTimer(TimeSpan interval, Func<bool> callback)
         {
             Timer timer = null;
@@ -127,8 +132,15 @@ namespace Xamarin.Forms.Platform.Android
                 if (callback())
                     timer.Change(interval, Timeout.InfiniteTimeSpan);
                 else
+                {
+                    lock (m_timers)
+                        m_timers.Remove(timer);
                     timer.Dispose();
-            }), null, interval, Timeout.InfiniteTimeSpan);
+                }
+            }), null, Timeout.InfiniteTimeSpan, Timeout.InfiniteTimeSpan);
+            lock (m_timers)
+                m_timers.Add(timer);
+            timer.Change(interval, Timeout.InfiniteTimeSpan);
         }
 
         public void QuitApplication()

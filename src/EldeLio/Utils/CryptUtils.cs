@@ -43,7 +43,7 @@ namespace EldeLio.Utils
                 byte[] encryptedBytes = Convert.FromBase64String(encryptedText);
                 MemoryStream ms = new MemoryStream();
                 // Rijndael with its 128-bit block, the default that SymmetricAlgorithm.Create() gave.
-            SymmetricAlgorithm alg = Aes.Create();
+                SymmetricAlgorithm alg = Aes.Create();
                 CryptoStream cs = new CryptoStream(ms, alg.CreateDecryptor(m_cryptKey, m_initVector), CryptoStreamMode.Write);
                 cs.Write(encryptedBytes, 0, encryptedBytes.Length);
                 cs.Close();
