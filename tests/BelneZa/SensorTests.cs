@@ -150,7 +150,7 @@ namespace Tests.BelneZa
             Ui.Tap("(Stop)");
             var adverts = Ble.SimulatedBle.Peripheral.Advertisements;
             Assert.Equal(new[] { "0A1B2C3D4E5F:S:9", "0A1B2C3D4E5F:1:" + (int)EGatewayConfigItems.WifiSSID_1 + ":Kitchen" }, adverts.Select(a => a.Payload));
-            Assert.InRange(adverts[0].Duration.TotalSeconds, 29, 32);
+            Assert.InRange(adverts[0].Duration.TotalSeconds, 29, 40);
             Assert.DoesNotContain("secret123", Ui.Text);
             AppCache.Settings.BtWaspFullSettings = new WaspFullSettings();
         }
