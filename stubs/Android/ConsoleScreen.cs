@@ -49,11 +49,6 @@ namespace Xamarin.Forms.Platform.Android
         public static ConsoleScreen Current { get; private set; }
 
         /// <summary>
-        /// The text of the page as last printed.
-        /// </summary>
-        public string Text { get; private set; } = string.Empty;
-
-        /// <summary>
         /// The dialog waiting for an answer, or null.
         /// </summary>
         public string DialogText
@@ -380,7 +375,6 @@ namespace Xamarin.Forms.Platform.Android
         {
             m_shownAt = DateTime.UtcNow;
             m_lastScreen = Render();
-            Text = m_lastScreen;
             Write(m_lastScreen);
         }
 
