@@ -54,6 +54,7 @@ namespace BelneZa
             ShowStatus(Xlt.M("PROBE_SEARCHING", "Searching for the probe..."));
             m_ble.DeviceDiscovered += OnDeviceDiscovered;
             m_ble.ScanComplete += OnScanComplete;
+            m_ble.ScanFailed += OnScanFailed;
             m_ble.BeginScanningForDevices();
         }
 
@@ -83,10 +84,20 @@ namespace BelneZa
             }
         }
 
+        /// <summary>
+        /// A scan that cannot run (Bluetooth off) ends the page as its last empty scan does.
+        /// </summary>
+        private void OnScanFailed(object sender, EldeLio.Events.GenericEventArgs<string> e)
+        {
+            StopScanning();
+            Finish(false);
+        }
+
         private void StopScanning()
         {
             m_ble.DeviceDiscovered -= OnDeviceDiscovered;
             m_ble.ScanComplete -= OnScanComplete;
+            m_ble.ScanFailed -= OnScanFailed;
             m_ble.StopScanningForDevices();
         }
 

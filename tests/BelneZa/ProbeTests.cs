@@ -88,6 +88,14 @@ namespace Tests.BelneZa
         }
 
         [Fact]
+        public void ConnectModeEndsTheConnectorWithAFailureWhenBluetoothIsOff()
+        {
+            m_ble.BluetoothOn = false;
+            OpenProbePage(ETempProbeType.SmartKType);
+            Ui.WaitFor("Failed to connect");
+        }
+
+        [Fact]
         public void ConnectModeReadsATAProbeItsBatteryAndLightsItsPassLamp()
         {
             m_ble.Devices.RemoveAll(d => d.Name == "FTSP-001");
