@@ -1,7 +1,8 @@
 // Stand-in for the portal server that EldeLio's providers post to. It signs in the users of its
 // data section, keeps their session tokens, answers each read route with the data section's
-// records (picked by the id at the end of the URL where there is one) and stores what the write
-// routes post, so that the read route the data section pairs with it returns it.
+// records (picked by the id at the end of the URL where there is one, then by what the request
+// asks) and stores what the write routes post, so that the read route the data section pairs with
+// it returns it; an updated set point replaces that point wherever the reads hold it.
 using System;
 using System.Collections.Concurrent;
 using System.Linq;
@@ -52,6 +53,14 @@ namespace Servers
 
             lock (m_lock)
             {
+                if (route == "SPointUpdate")
+                {
+                    var posted = JObject.Parse(text);
+                    foreach (JObject sp in m_data["reads"].SelectTokens("$..SP").OfType<JObject>().Where(point => (long?)point["Pkey"] == (long?)posted["Pkey"]).ToList())
+                        sp.Replace(posted.DeepClone());
+                    StandInServer.Reply(ctx, 200, "{}");
+                    return true;
+                }
                 string readRoute = (string)m_data["writes"]?[route];
                 if (readRoute != null)
                 {
@@ -62,12 +71,36 @@ namespace Servers
                 JToken records = m_data["reads"]?[route];
                 if (records != null && id.Length > 0)
                     records = records[id];
+                if (records != null)
+                    records = Select(route, records, text);
                 if (records == null)
                     StandInServer.Reply(ctx, 404, "");
                 else
                     StandInServer.Reply(ctx, 200, records.ToString());
             }
             return true;
+        }
+
+        /// <summary>
+        /// The records that the request asks for: the containers of the posted ids, the audits of
+        /// the posted set points, the history between the posted start and end. Other reads answer
+        /// all their records.
+        /// </summary>
+        private static JToken Select(string route, JToken records, string body)
+        {
+            switch (route)
+            {
+            case "ContainerRead":
+                return new JArray(JArray.Parse(body).Select(id => records[(string)id]).Where(c => c != null));
+            case "TempAuditBySPoint":
+                return new JArray(JObject.Parse(body)["SPPkeyList"].SelectMany(point => records[(string)point] ?? new JArray()));
+            case "TempHistBySPoint":
+                var request = JObject.Parse(body);
+                DateTime start = ((DateTime)request["StartDate"]).ToUniversalTime(), end = ((DateTime)request["EndDate"]).ToUniversalTime();
+                return new JArray(records.Where(r => (DateTime)r["TempDate"] >= start && (DateTime)r["TempDate"] <= end));
+            default:
+                return records;
+            }
         }
 
         /// <summary>

@@ -66,6 +66,10 @@ namespace Tests.EldeLio
             Assert.Equal("Walk-in freezer", root.HBSubContainerTreesList[0].SPointDetailsList[0].SP.Description);
             var container = new ContainerReadProvider();
             Assert.Equal("Riverside Kitchens", Ok(container, () => container.RunAsync(42)).DescriptionID);
+            var second = new ContainerReadProvider();
+            Assert.Equal("10", Ok(second, () => second.RunAsync(43)).DescriptionID);
+            var unknown = new ContainerReadProvider();
+            Assert.Null(Call(unknown, () => unknown.RunAsync(99)).Response);
             var subs = new SubContainersReadProvider();
             Assert.Single(Ok(subs, () => subs.RunAsync(42)));
             var entities = new EntityContainersProvider();
@@ -87,8 +91,13 @@ namespace Tests.EldeLio
             Assert.Equal(SPointState.ETempState.Warning, Ok(state, () => state.RunAsync(8)).TempState);
             var missing = new SPointStateProvider();
             Assert.Equal(404, Call(missing, () => missing.RunAsync(99)).StatusCode);
+            var tree = new AccountTreeProvider();
+            SPoint fridge = Ok(tree, () => tree.RunAsync(42)).HBSubContainerTreesList[0].SPointDetailsList[1].SP;
+            fridge.Description = "Salad fridge";
             var update = new SPointUpdateProvider();
-            Ok(update, () => update.RunAsync(new SPoint { Pkey = 7, Description = "Freezer 1" }));
+            Ok(update, () => update.RunAsync(fridge));
+            var reread = new AccountTreeProvider();
+            Assert.Equal("Salad fridge", Ok(reread, () => reread.RunAsync(42)).HBSubContainerTreesList[0].SPointDetailsList[1].SP.Description);
             var updates = new SPointsUpdateProvider();
             Ok(updates, () => updates.RunAsync(new SPointsUpdateRequestData()));
             var images = new SPointImagesReadProvider();
@@ -141,9 +150,10 @@ namespace Tests.EldeLio
             var graph = new TempGraphProvider();
             Ok(graph, () => graph.RunAsync(new TempGraphRequestData()));
             var audit = new TempAuditBySPointProvider();
-            Assert.Equal(2, Ok(audit, () => audit.RunAsync(DateTime.UtcNow.Date, new List<long> { 7, 8 })).Count);
+            Assert.Single(Ok(audit, () => audit.RunAsync(DateTime.UtcNow.Date, new List<long> { 8 })));
             var hist = new TempHistBySPointProvider();
-            Assert.Equal(3, Ok(hist, () => hist.RunAsync(7, DateTime.UtcNow.AddDays(-1), DateTime.UtcNow)).Count);
+            var day = new DateTime(2026, 12, 14, 0, 0, 0, DateTimeKind.Utc);
+            Assert.Equal(2, Ok(hist, () => hist.RunAsync(7, day.AddHours(3), day.AddHours(7))).Count);
         }
 
         [Fact]
