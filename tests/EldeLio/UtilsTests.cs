@@ -2,6 +2,8 @@ using System;
 using System.Text;
 using System.Threading;
 using EldeLio.Events;
+using EldeLio.Gateways;
+using EldeLio.Models.RptObjects;
 using EldeLio.Utils;
 using Xunit;
 
@@ -191,6 +193,15 @@ namespace Tests.EldeLio
             Assert.True(ParamString.GetParseValue(line, "On", false));
             Assert.Equal(9, ParamString.GetParseValue(line, "Empty", 9));
             Assert.Equal(3, ParamString.GetParseValue(line, "Missing", 3));
+        }
+
+        [Fact]
+        public void PortsAreUnsignedAgesWholeMinutesClockTimesWrapAndKeysMatchWhole()
+        {
+            Assert.Equal("65000", GatewayTransactions.FormatCfgItemValue(EGatewayConfigItems.ServerURL_1Port, new byte[] { 0xE8, 0xFD }, 0, 2));
+            Assert.Equal("01:59", DateTimeTools.GetHoursDataAgeLabel(new TimeSpan(1, 59, 40), 0));
+            Assert.Equal(TimeSpan.Zero, DateTimeTools.UTCToAccount((TimeSpan?)TimeSpan.FromHours(20), TimeSpan.FromHours(4)));
+            Assert.Equal("5", ParamString.GetValueStartingWith("SensorId=7;Id=5", "Id=", ";", ""));
         }
     }
 }

@@ -590,8 +590,8 @@ namespace EldeLio.Gateways
                 case EGatewayConfigItems.NetworkReconnectRate:
                 case EGatewayConfigItems.MinimumDataLogAge:
                 case EGatewayConfigItems.IgnoreListExpnAge:
-                    // Read as a 16-bit value starting at pos.
-                    var val16 = (short)BinUtils.PayloadBytesToUInt16(bytes, pos);
+                    // Read as an unsigned 16-bit value starting at pos.
+                    var val16 = BinUtils.PayloadBytesToUInt16(bytes, pos);
                     valueStr = $"{val16}";
                     break;
 

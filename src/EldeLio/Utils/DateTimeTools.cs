@@ -57,7 +57,7 @@ namespace EldeLio.Utils
             if (ts.TotalMinutes >= minAgeMin)
             {
                 int hours = ((int)ts.TotalMinutes) / 60;
-                double minutes = ts.TotalMinutes % 60;
+                int minutes = ((int)ts.TotalMinutes) % 60;
                 label = String.Format("{0:00}:{1:00}", hours, minutes);
             }
             else
@@ -217,7 +217,7 @@ namespace EldeLio.Utils
 
             TimeSpan ts = utcTime.Value + utcOffset;
 
-            while (ts.TotalHours > 24)
+            while (ts.TotalHours >= 24)
             {
                 ts = ts.Add(new TimeSpan(-24, 0, 0));
             }

@@ -177,12 +177,16 @@ namespace EldeLio.Utils
         /// <returns></returns>
         public static string GetValueStartingWith(string sStr, string sPtt, string sep, string sDft)
         {
-            // Uses the first case-insensitive occurrence of sPtt anywhere in sStr, including
-            // inside a longer key name. The value runs to the next sep, or to the end when there
-            // is none.
+            // Uses the first case-insensitive occurrence of sPtt at the start of sStr or right
+            // after a sep, so a longer key name that ends in sPtt is passed over. The value runs
+            // to the next sep, or to the end when there is none.
             string result = sDft;
 
             int nPos = sStr.IndexOf(sPtt, StringComparison.OrdinalIgnoreCase);
+            while (nPos > 0 && !sStr.Substring(0, nPos).EndsWith(sep, StringComparison.OrdinalIgnoreCase))
+            {
+                nPos = sStr.IndexOf(sPtt, nPos + 1, StringComparison.OrdinalIgnoreCase);
+            }
             if (nPos >= 0)
             {
                 // The value starts right after the pattern, so sPtt should include its "=".
