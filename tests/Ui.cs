@@ -16,6 +16,8 @@ namespace Tests
     {
         private static readonly object s_lock = new object();
         private static ConsoleScreen s_screen;
+        private static TextWriter s_writer;
+        private static int s_noticesFrom;
 
         public static StringWriter Log { get; } = new StringWriter();
 
@@ -28,7 +30,8 @@ namespace Tests
                     if (s_screen == null)
                     {
                         Environment.SetEnvironmentVariable("XDG_DATA_HOME", Path.Combine(Path.GetTempPath(), "valvotec-tests-" + Environment.ProcessId));
-                        s_screen = new ConsoleScreen(TextWriter.Synchronized(Log));
+                        s_writer = TextWriter.Synchronized(Log);
+                        s_screen = new ConsoleScreen(s_writer);
                         s_screen.Invoke(() =>
                         {
                             var activity = new Android.App.Activity();
@@ -48,10 +51,21 @@ namespace Tests
             return page;
         }
 
+        /// <summary>
+        /// Enters the line and returns once the screen has taken it.
+        /// </summary>
         public static void Do(string line)
         {
-            Screen.Enter(line);
+            s_noticesFrom = Written().Length;
+            Screen.Invoke(() => Screen.Enter(line));
             Screen.WaitIdle();
+        }
+
+        private static string Written()
+        {
+            // The synchronized writer locks itself while it writes.
+            lock (s_writer)
+                return Log.ToString();
         }
 
         public static string Text
@@ -60,12 +74,12 @@ namespace Tests
         }
 
         /// <summary>
-        /// The number the screen gives the first line that holds the text.
+        /// The number the screen gives the first line that holds the text, once it shows.
         /// </summary>
         public static int Num(string text)
         {
-            string screen = Text;
-            var line = screen.Split('\n').FirstOrDefault(l => l.Contains(text) && Regex.IsMatch(l, @"^\s*\[\d+\]"));
+            string screen = null, line = null;
+            SpinWait.SpinUntil(() => (line = (screen = Text).Split('\n').FirstOrDefault(l => l.Contains(text) && Regex.IsMatch(l, @"^\s*\[\d+\]"))) != null, 10000);
             Assert.True(line != null, "No numbered '" + text + "' on\n" + screen);
             return int.Parse(Regex.Match(line, @"\[(\d+)\]").Groups[1].Value);
         }
@@ -82,6 +96,15 @@ namespace Tests
         {
             if (!SpinWait.SpinUntil(() => Text.Contains(text) || (Screen.DialogText ?? "").Contains(text), timeoutMs))
                 Assert.Fail("'" + text + "' not shown; screen:\n" + Text + "\ndialog:\n" + Screen.DialogText);
+        }
+
+        /// <summary>
+        /// Waits until a notice with the text is written after the last command.
+        /// </summary>
+        public static void WaitForNotice(string text, int timeoutMs = 10000)
+        {
+            if (!SpinWait.SpinUntil(() => Written().IndexOf(text, s_noticesFrom, StringComparison.Ordinal) >= 0, timeoutMs))
+                Assert.Fail("'" + text + "' not written since the last command; screen:\n" + Text);
         }
     }
 }

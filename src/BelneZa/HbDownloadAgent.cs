@@ -336,7 +336,7 @@ namespace BelneZa
             m_downloadLoopCounter++;
 
             // Each response is copied whole, 20 bytes at a time, and the guard drops bytes past
-            // the end. The count grows by 20 per response, so it can end above the real total.
+            // the end. Only the bytes that fit are counted, so the count ends at the real total.
             for (int i = 0; i < 20; i++)
             {
                 if (m_downloadedSize + i < m_sizeToDownload + XmitRecordSize)
@@ -344,7 +344,7 @@ namespace BelneZa
                     m_byteBuffer[m_downloadedSize + i] = respData[i];
                 }
             }
-            m_downloadedSize += 20;
+            m_downloadedSize = Math.Min(m_downloadedSize + 20, m_sizeToDownload + XmitRecordSize);
 
             ShowProgress((float)m_downloadedSize / (m_sizeToDownload + XmitRecordSize));
 

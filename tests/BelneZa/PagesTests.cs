@@ -88,11 +88,11 @@ namespace Tests.BelneZa
             page.Completed += (s, e) => saved = e.Settings;
             Ui.Do("type 2 5");
             Ui.Tap("(Accept)");
-            Assert.Contains("Interval must be greater than 10", Ui.Log.ToString());
+            Ui.WaitForNotice("Interval must be greater than 10");
             Ui.Do("type 2 30");
             Ui.Do("type 3 120");
             Ui.Tap("(Accept)");
-            Assert.Contains("Max temperature must be greater than min", Ui.Log.ToString());
+            Ui.WaitForNotice("Max temperature must be greater than min");
             Assert.Null(saved);
             Ui.Do("type 3 60");
             Ui.Do("toggle 1");

@@ -33,7 +33,7 @@ namespace Tests.BelneZa
             OpenProbePage(ETempProbeType.SafeTempsKTypeAdvert);
             Ui.WaitFor("3.4°C");
             Assert.Contains("Pass", Ui.Text);
-            Assert.Contains("00:00:0B:0A:09:08 (battery: 87%)", Ui.Text);
+            Ui.WaitFor("00:00:0B:0A:09:08 (battery: 87%)");
             Ui.WaitFor("Probe (2)");
             Ui.Tap("Probe (2)");
             Ui.WaitFor("-19.2°C");
@@ -65,7 +65,7 @@ namespace Tests.BelneZa
             Ui.Tap("btn_pencil_128.png");
             Ui.WaitFor("Expected: 0.0°C to 5.0°C");
             Ui.Do("abc");
-            Assert.Contains("* Invalid number: [abc]", Ui.Log.ToString());
+            Ui.WaitForNotice("* Invalid number: [abc]");
             Ui.Tap("btn_pencil_128.png");
             Ui.Do("6.25");
             Ui.WaitFor("==== Log ====");
@@ -80,7 +80,7 @@ namespace Tests.BelneZa
             OpenProbePage(ETempProbeType.SmartKType);
             Ui.WaitFor("64.5°C");
             Assert.Contains("Too hot!", Ui.Text);
-            Assert.Contains("Battery: 72%", Ui.Text);
+            Ui.WaitFor("Battery: 72%");
             m_ble.Devices.Single(d => d.Name == "FTSP-001").ButtonState = 1;
             Ui.WaitFor("==== Log ====");
             Assert.Equal(64.5f, m_result.Temperature);
@@ -135,7 +135,7 @@ namespace Tests.BelneZa
             Assert.Contains("Pass", Ui.Text);
             Ui.Tap("(Accept)");
             Ui.WaitFor("==== Login ====");
-            Assert.Contains("* Offset from the reference: +0.4 °C", Ui.Log.ToString());
+            Ui.WaitForNotice("* Offset from the reference: +0.4 °C");
             AppCache.Settings.LastUsedProbe = 0;
         }
     }

@@ -68,8 +68,12 @@ namespace Tests.BelneZa
             AppCache.Settings.LocalAddress = 0x0C0FFEE00001;
             var sensor = m_ble.Devices.Single(d => d.Name == "HB-Sensor-7");
             byte[] recording = sensor.Recording;
-            var result = Download();
+            var agent = new HbDownloadAgent(m_ble);
+            float progress = 0;
+            agent.DownloadProgress += (s, e) => progress = e.Progress;
+            var result = Download(agent);
             Assert.True(result.Success);
+            Assert.Equal(1f, progress);
             Assert.Equal((ulong)SensorAddress, result.TagId);
             Assert.Equal(26 + recording.Length, result.Bytes.Length);
             Assert.Equal(new byte[] { 1, 0, 0, 0, 2, 1, 0, 0, 0, 16 }, result.Bytes[..10]);

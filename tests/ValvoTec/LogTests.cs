@@ -49,8 +49,10 @@ namespace Tests.ValvoTec
             Assert.Contains("00:02 - 23:59 (Logs: 2)", Ui.Text);
             Assert.Contains("Last update:", Ui.Text);
             Ui.Do("menu 1");
+            Ui.WaitForNotice("* Loading: Requesting data...");
+            Ui.WaitForNotice("* Loading done");
             Ui.WaitFor("STORE-101 - Current Tasks");
-            Assert.Contains("* Loading: Requesting data...", Ui.Log.ToString());
+            Assert.Null(Ui.Screen.DialogText);
         }
 
         [Fact]
@@ -114,7 +116,7 @@ namespace Tests.ValvoTec
             Ui.Tap("Walk-in cooler");
             Ui.WaitFor("Expected: 0.0°C to 5.0°C");
             Ui.Do("abc");
-            Assert.Contains("* Invalid number: [abc]", Ui.Log.ToString());
+            Ui.WaitForNotice("* Invalid number: [abc]");
             Ui.Tap("Walk-in cooler");
             Ui.Do("3");
             Ui.WaitFor("3.0°C");
@@ -149,17 +151,15 @@ namespace Tests.ValvoTec
             Ui.Tap("EMPTY");
             Ui.Do("All not measured");
             Ui.Tap("(Complete)");
-            Ui.WaitFor("STORE-101 - Current Tasks");
+            Ui.WaitFor("t2_check_64.png");
             Ui.Tap("Cold Holding Unit");
             Ui.WaitFor("All items done");
-            string screen = Ui.Text;
             Ui.Do("tap " + (Ui.Num("Soup (#2)") + 1));
-            Assert.True(Ui.Log.ToString().Contains("* Locked log; Use Menu / Edit locked log"), screen);
+            Ui.WaitForNotice("* Locked log; Use Menu / Edit locked log");
             Ui.Do("menu 1");
             Ui.Do("Edit locked log");
-            Ui.WaitFor("All items done");
+            Ui.WaitForNotice("* You can edit the log now");
             Assert.Equal("INPROGRESS", (string)ServerLog(9001)["status"]);
-            Assert.Contains("* You can edit the log now", Ui.Log.ToString());
         }
     }
 }
