@@ -114,6 +114,16 @@ namespace Tests.EldeLio
             Assert.Equal("-4d", grid[6].SP1);
             Assert.Equal("OK", grid[1].Status);
             Assert.Equal("", grid[1].SP2 ?? "");
+
+            // A point with a data range: the profile grid shows and judges the profile, the
+            // data-range grid the range.
+            items[0].SPDetails.SP.AdminDataRangePKey = 5;
+            items[0].SPDetails.SP.DataRange = new DataRange { MinValue = -19, MaxValue = 0 };
+            Assert.Equal("-13°F to 5°F", HourlyAuditBuilder.CreateSPAuditGridObjectList(audit, false, false, items, new List<SPointProfile> { Freezer })[0].SP1);
+            var ranged = HourlyAuditBuilder.CreateSPAuditGridObjectListDataRanges(audit, false, false, items, new List<SPointProfile> { Freezer });
+            Assert.Equal("-2°F to 32°F", ranged[0].SP1);
+            Assert.Equal("Low", ranged[1].Status);
+            Assert.Equal("OK", ranged[4].Status);
         }
 
         [Fact]

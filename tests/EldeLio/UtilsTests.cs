@@ -182,6 +182,14 @@ namespace Tests.EldeLio
             Thread.Sleep(400);
             Assert.Equal(1, fired);
             Assert.False(dog.IsActive());
+
+            // Disarmed and started again at once: only the new worker counts.
+            dog.StartWatchdog(2000);
+            dog.Disarm();
+            dog.StartWatchdog(2000);
+            Thread.Sleep(1500);
+            Assert.Equal(1, fired);
+            Assert.True(SpinWait.SpinUntil(() => fired > 1, 5000));
         }
 
         [Fact]
@@ -193,6 +201,16 @@ namespace Tests.EldeLio
             Assert.True(ParamString.GetParseValue(line, "On", false));
             Assert.Equal(9, ParamString.GetParseValue(line, "Empty", 9));
             Assert.Equal(3, ParamString.GetParseValue(line, "Missing", 3));
+            var culture = System.Globalization.CultureInfo.CurrentCulture;
+            try
+            {
+                System.Globalization.CultureInfo.CurrentCulture = new System.Globalization.CultureInfo("de-DE");
+                Assert.Equal(-1.5f, ParamString.GetParseValue(line, "T", 0f));
+            }
+            finally
+            {
+                System.Globalization.CultureInfo.CurrentCulture = culture;
+            }
         }
 
         [Fact]

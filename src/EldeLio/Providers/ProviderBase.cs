@@ -13,8 +13,7 @@ namespace EldeLio.Providers
 
         private void OnRequestComplete(ResponseDataEventArgs<T> e)
         {
-            if (RequestComplete != null)
-                this.RequestComplete(this, e);
+            this.RequestComplete?.Invoke(this, e);
         }
 
         /// <summary>
@@ -32,8 +31,7 @@ namespace EldeLio.Providers
 
         private void OnFeedback(FeedbackEventArgs e)
         {
-            if (Feedback != null)
-                Feedback(this, e);
+            Feedback?.Invoke(this, e);
         }
 
         /// <summary>

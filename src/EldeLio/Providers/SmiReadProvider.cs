@@ -32,15 +32,15 @@ namespace EldeLio.Providers
             SmiReadResponseData exist = null;
             if (requestResults.RequestCompleted)
             {
-                // Unparseable content is written to the console and leaves the result null, so
-                // RequestComplete still fires instead of the work item throwing.
+                // Unparseable content is reported as an error feedback and leaves the result null,
+                // so RequestComplete still fires instead of the work item throwing.
                 try
                 {
                     exist = JsonConvert.DeserializeObject<SmiReadResponseData>(requestResults.Content);
                 }
                 catch (Exception e)
                 {
-                    Console.WriteLine(e.Message);
+                    OnFeedback(FeedbackEventType.Err, e.Message);
                 }
             }
 

@@ -142,6 +142,7 @@ namespace EldeLio.RptBuilders
         public static List<SPAudit24HourGridItem> CreateSPAuditGridObjectListDataRanges(List<SPTempHourlyAuditPoint> auditPoints, bool iscelsius, bool usenormaltemps, List<SPointListItem> filteredSpoints, List<SPointProfile> sproflist)
         {
             List<SPointProfile> ProfileList = new List<SPointProfile>();
+            List<DataRange> RangeList = new List<DataRange>();
             var results = new List<SPAudit24HourGridItem>();
             SPAudit24HourGridItem item = new SPAudit24HourGridItem();
             item.Time = "(Temp Range)";
@@ -219,16 +220,20 @@ namespace EldeLio.RptBuilders
                             // Find returns null when no filtered point has this SP.Pkey, and the
                             // .SPDetails access then throws. Every audit point must therefore have
                             // a matching entry in filteredSpoints.
-                            var profpkey = filteredSpoints.Find(a => a.SPDetails.SP.Pkey == auditPoints[j].SPointPkey).SPDetails.SP.SPointProfilePKey;
+                            var spoint = filteredSpoints.Find(a => a.SPDetails.SP.Pkey == auditPoints[j].SPointPkey).SPDetails.SP;
+                            var profpkey = spoint.SPointProfilePKey;
                             ProfileList.Add(sproflist.FirstOrDefault(a => a.PKey == profpkey));
+                            // As in the header row, a positive AdminDataRangePKey judges the
+                            // column by the point's data range instead of its profile.
+                            RangeList.Add(spoint.AdminDataRangePKey > 0 ? spoint.DataRange : null);
                         }
                         // Statuses from every column are joined with commas in column order, so a
                         // row with three columns builds e.g. "OK,Low,OK". A column with no reading
                         // adds "", giving "OK,,Low".
                         if (string.IsNullOrEmpty(hitem.Status))
-                            hitem.Status = GetTempStatus(auditPoints[j].AuditHours[i].Temp, ProfileList[j], usenormaltemps);
+                            hitem.Status = GetTempStatus(auditPoints[j].AuditHours[i].Temp, RangeList[j], ProfileList[j], usenormaltemps);
                         else
-                            hitem.Status = hitem.Status + "," + GetTempStatus(auditPoints[j].AuditHours[i].Temp, ProfileList[j], usenormaltemps);
+                            hitem.Status = hitem.Status + "," + GetTempStatus(auditPoints[j].AuditHours[i].Temp, RangeList[j], ProfileList[j], usenormaltemps);
 
                     }
                 }
@@ -246,12 +251,12 @@ namespace EldeLio.RptBuilders
             var results = new List<SPAudit24HourGridItem>();
             SPAudit24HourGridItem item = new SPAudit24HourGridItem();
             item.Time = "(Temp Range)";
-            item.SP1 = GetSPHourlyProfileDescriptionDataRange(sproflist, iscelsius, usenormaltemps, filteredSpoints.FirstOrDefault(a => auditPoints.Count > 0 && a.SPDetails.SPointPkey == auditPoints[0].SPointPkey));
-            item.SP2 = GetSPHourlyProfileDescriptionDataRange(sproflist, iscelsius, usenormaltemps, filteredSpoints.FirstOrDefault(a => auditPoints.Count > 1 && a.SPDetails.SPointPkey == auditPoints[1].SPointPkey));
-            item.SP3 = GetSPHourlyProfileDescriptionDataRange(sproflist, iscelsius, usenormaltemps, filteredSpoints.FirstOrDefault(a => auditPoints.Count > 2 && a.SPDetails.SPointPkey == auditPoints[2].SPointPkey));
-            item.SP4 = GetSPHourlyProfileDescriptionDataRange(sproflist, iscelsius, usenormaltemps, filteredSpoints.FirstOrDefault(a => auditPoints.Count > 3 && a.SPDetails.SPointPkey == auditPoints[3].SPointPkey));
-            item.SP5 = GetSPHourlyProfileDescriptionDataRange(sproflist, iscelsius, usenormaltemps, filteredSpoints.FirstOrDefault(a => auditPoints.Count > 4 && a.SPDetails.SPointPkey == auditPoints[4].SPointPkey));
-            item.SP6 = GetSPHourlyProfileDescriptionDataRange(sproflist, iscelsius, usenormaltemps, filteredSpoints.FirstOrDefault(a => auditPoints.Count > 5 && a.SPDetails.SPointPkey == auditPoints[5].SPointPkey));
+            item.SP1 = GetSPHourlyProfileDescription(sproflist, iscelsius, usenormaltemps, filteredSpoints.FirstOrDefault(a => auditPoints.Count > 0 && a.SPDetails.SPointPkey == auditPoints[0].SPointPkey));
+            item.SP2 = GetSPHourlyProfileDescription(sproflist, iscelsius, usenormaltemps, filteredSpoints.FirstOrDefault(a => auditPoints.Count > 1 && a.SPDetails.SPointPkey == auditPoints[1].SPointPkey));
+            item.SP3 = GetSPHourlyProfileDescription(sproflist, iscelsius, usenormaltemps, filteredSpoints.FirstOrDefault(a => auditPoints.Count > 2 && a.SPDetails.SPointPkey == auditPoints[2].SPointPkey));
+            item.SP4 = GetSPHourlyProfileDescription(sproflist, iscelsius, usenormaltemps, filteredSpoints.FirstOrDefault(a => auditPoints.Count > 3 && a.SPDetails.SPointPkey == auditPoints[3].SPointPkey));
+            item.SP5 = GetSPHourlyProfileDescription(sproflist, iscelsius, usenormaltemps, filteredSpoints.FirstOrDefault(a => auditPoints.Count > 4 && a.SPDetails.SPointPkey == auditPoints[4].SPointPkey));
+            item.SP6 = GetSPHourlyProfileDescription(sproflist, iscelsius, usenormaltemps, filteredSpoints.FirstOrDefault(a => auditPoints.Count > 5 && a.SPDetails.SPointPkey == auditPoints[5].SPointPkey));
             results.Add(item);
             for (byte i = 0; i < 24; i++)
             {

@@ -77,7 +77,7 @@ namespace EldeLio.Utils
                 sb.Append(ap.City);
             }
 
-            if (sb.Length > 0)
+            if (!string.IsNullOrEmpty(ap.City))
             {
                 sb.Append(", ");
             }
@@ -96,7 +96,8 @@ namespace EldeLio.Utils
                 sb.Append(ap.Zip);
             }
 
-            return sb.ToString();
+            // A part left empty at the end leaves no separator after the last one.
+            return sb.ToString().TrimEnd(',', ' ');
         }
 
         public static void FindSPointPKey(HBContainerTree accountTree, long sPointPKey, out SPointListItem item)

@@ -272,8 +272,9 @@ namespace EldeLio.Utils
 
         public static int CompareNullableDates(DateTime? dt1, DateTime? dt2)
         {
-            DateTime d1 = dt1 ?? DateTime.UtcNow;
-            DateTime d2 = dt2 ?? DateTime.UtcNow;
+            DateTime now = DateTime.UtcNow;
+            DateTime d1 = dt1 ?? now;
+            DateTime d2 = dt2 ?? now;
             return d1.CompareTo(d2);
         }
 

@@ -14,6 +14,7 @@ namespace EldeLio.Utils
         private int m_timeoutMSec;                      // if the watchdog receives no alive message and this timeout expires it will raise TimeoutDetected.
         private volatile int m_elapsedTimeMSec;         // the elapsed time of inactivy.
         private volatile bool m_isActive;               // is resetted when the watchdog disarms (like on exit).
+        private volatile int m_runId;                   // the start that the running worker belongs to.
 
         public event EventHandler<EventArgs> TimeoutDetected = delegate { }; // subscribe to this to handle the Timeout-Event.
 
@@ -78,6 +79,7 @@ namespace EldeLio.Utils
         {
             m_elapsedTimeMSec = 0;
             m_isActive = true;
+            int runId = ++m_runId;
 
             BackgroundWorker _bw = new BackgroundWorker();
             _bw.DoWork += (sender, e) =>
@@ -85,7 +87,8 @@ namespace EldeLio.Utils
                 // Example: a 3000 ms timeout polls every 300 ms and fires after about 10 steps
                 // without StillAlive.
                 int sleep_time = m_timeoutMSec / 10;
-                while (m_isActive)
+                // A worker left from before a Disarm ends once a newer start has begun.
+                while (m_isActive && runId == m_runId)
                 {
                     if (m_elapsedTimeMSec >= m_timeoutMSec)
                     {
@@ -97,7 +100,8 @@ namespace EldeLio.Utils
                     else
                     {
                         Thread.Sleep(sleep_time);
-                        m_elapsedTimeMSec += sleep_time;
+                        // Added in one step, so a StillAlive between read and write is not lost.
+                        Interlocked.Add(ref m_elapsedTimeMSec, sleep_time);
                     }
                 }
             };

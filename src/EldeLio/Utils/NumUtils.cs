@@ -74,8 +74,9 @@ namespace EldeLio.Utils
                 boundValue = max;
             }
             float percentValue = (100 * (boundValue - min)) / (max - min);
-            // Second clamp keeps the result within 0..100 when min > max.
-            if (percentValue < 0)
+            // Second clamp keeps the result within 0..100 when min > max, and gives 0 when min
+            // equals max.
+            if (percentValue < 0 || float.IsNaN(percentValue))
             {
                 percentValue = 0;
             }

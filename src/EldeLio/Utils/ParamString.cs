@@ -278,9 +278,8 @@ namespace EldeLio.Utils
             float result = dft;
             try
             {
-                // float.Parse uses the current culture, so the decimal separator depends on device
-                // settings.
-                result = float.Parse(str);
+                // The decimal separator is a dot whatever the device's culture.
+                result = float.Parse(str, System.Globalization.CultureInfo.InvariantCulture);
             }
             catch
             {
