@@ -79,14 +79,14 @@ namespace BelneZa
             bool hiResEnabled = m_hiResEnabledSwitch.IsToggled;
 
             // Unparsable text falls back to 10, 50 and 100, the same values the Defaults button
-            // uses. The ushort cast wraps larger values, so 65546 becomes 10.
-            ushort itv = (ushort)StrUtils.CvtStrToInt(m_hiResTempItvSecs.Text, 10);
+            // uses. An interval that does not fit the 16-bit setting is refused.
+            int itv = StrUtils.CvtStrToInt(m_hiResTempItvSecs.Text, 10);
             float minTemp = StrUtils.CvtStrToFloat(m_hiResTempMinCels.Text, 50);
             float maxTemp = StrUtils.CvtStrToFloat(m_hiResTempMaxCels.Text, 100);
 
             // An interval of exactly 10 passes even though the message says greater than 10; only
             // values below 10 are rejected.
-            if (itv < 10)
+            if (itv < 10 || itv > ushort.MaxValue)
             {
                 UIUtils.ShowError("Interval must be greater than 10");
                 ok = false;
@@ -99,7 +99,7 @@ namespace BelneZa
             else
             {
                 m_settings.HiResTempEnabled = hiResEnabled;
-                m_settings.HiResTempItvSecs = itv;
+                m_settings.HiResTempItvSecs = (ushort)itv;
                 m_settings.HiResTempMinCels = minTemp;
                 m_settings.HiResTempMaxCels = maxTemp;
 

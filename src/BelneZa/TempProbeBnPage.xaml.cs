@@ -94,7 +94,10 @@ namespace BelneZa
             if (m_isConnectableProbe)
             {
                 if (!m_isTimerRunning)
+                {
+                    m_isTimerRunning = true;
                     Device.StartTimer(TimeSpan.FromSeconds(1), TimerCallback);
+                }
                 // The connector page is pushed only on the first appearance. Returning from that
                 // page raises OnAppearing again and must not reopen it.
                 if (m_firstAppearing && !IsSmartProbeConnected())

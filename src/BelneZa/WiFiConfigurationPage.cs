@@ -43,6 +43,7 @@ namespace BelneZa {
         /// ends at its next one-second wake-up.
         /// </summary>
         bool m_canAdvertise = false;
+        int m_advertisingRun;           // the Start that the running loop belongs to
         EAdvertisingStep m_sendStep = EAdvertisingStep.None;
         int m_timeInStep = 0;
         int m_totalAdvertisingTime = 0;
@@ -299,10 +300,13 @@ namespace BelneZa {
 
             // Each tick is posted to the main thread because AdvertisingTick updates the progress
             // bar and the labels directly.
-            while (m_canAdvertise) {
+            // A loop left from before a Stop ends, without a tick, once a newer Start has begun.
+            int run = ++m_advertisingRun;
+            while (m_canAdvertise && run == m_advertisingRun) {
                 await Task.Delay(1000);
                 Device.BeginInvokeOnMainThread(() => {
-                    AdvertisingTick();
+                    if (run == m_advertisingRun)
+                        AdvertisingTick();
                 });
             }
 

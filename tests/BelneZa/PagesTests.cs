@@ -172,6 +172,16 @@ namespace Tests.BelneZa
                 Assert.Equal(new Rectangle(45, 0, 40, 20), wrap.Children[1].Bounds);
                 Assert.Equal(new Rectangle(0, 25, 40, 30), wrap.Children[2].Bounds);
                 Assert.Equal(new Rectangle(45, 25, 40, 10), wrap.Children[3].Bounds);
+                wrap.Children[2].IsVisible = false;
+                Assert.Equal(45, wrap.Measure(100, double.PositiveInfinity).Request.Height);
+
+                var column = new WrapLayout { Orientation = StackOrientation.Vertical, SpacingX = 5, SpacingY = 5, IsPlatformEnabled = true };
+                foreach (double w in new[] { 20.0, 20.0, 40.0, 10.0, 10.0 })
+                    column.Children.Add(new BoxView { WidthRequest = w, HeightRequest = 20, IsPlatformEnabled = true });
+                column.Layout(new Rectangle(0, 0, 200, 50));
+                Assert.Equal(new Rectangle(25, 0, 40, 20), column.Children[2].Bounds);
+                Assert.Equal(new Rectangle(70, 0, 10, 20), column.Children[4].Bounds);
+                Assert.Equal(130, column.Measure(double.PositiveInfinity, 50).Request.Width);
 
                 var progress = new ProgressBox { Progress = 1.7, IsPlatformEnabled = true };
                 progress.Layout(new Rectangle(0, 0, 300, 20));

@@ -148,13 +148,16 @@ namespace Tests.BelneZa
 
             Ui.Tap("(Start)");
             Ui.WaitFor(">> [0A1B2C3D4E5F:S:9]");
+            // Stopped and started again before the loop wakes: the header still takes its 30 s.
+            Ui.Tap("(Stop)");
+            Ui.Tap("(Start)");
             Ui.WaitFor(">> [0A1B2C3D4E5F:1:" + (int)EGatewayConfigItems.WifiSSID_1 + ":Kitchen]", 40000);
             Ui.WaitFor("Wi-Fi SSID 1/9");
             Assert.Contains("(progress ", Ui.Text);
             Ui.Tap("(Stop)");
             var adverts = Ble.SimulatedBle.Peripheral.Advertisements;
-            Assert.Equal(new[] { "0A1B2C3D4E5F:S:9", "0A1B2C3D4E5F:1:" + (int)EGatewayConfigItems.WifiSSID_1 + ":Kitchen" }, adverts.Select(a => a.Payload));
-            Assert.InRange(adverts[0].Duration.TotalSeconds, 29, 40);
+            Assert.Equal(new[] { "0A1B2C3D4E5F:S:9", "0A1B2C3D4E5F:S:9", "0A1B2C3D4E5F:1:" + (int)EGatewayConfigItems.WifiSSID_1 + ":Kitchen" }, adverts.Select(a => a.Payload));
+            Assert.InRange(adverts[1].Duration.TotalSeconds, 29, 40);
             Assert.DoesNotContain("secret123", Ui.Text);
             AppCache.Settings.BtWaspFullSettings = new WaspFullSettings();
         }

@@ -44,11 +44,12 @@ namespace BelneZa.UI
         }
 
         /// <summary>
-        /// Any change to orientation or spacing forces a fresh layout pass, so new values show at
-        /// once.
+        /// Any change to orientation or spacing forces a fresh measure and layout pass, so new values
+        /// show at once.
         /// </summary>
         void OnSizeChanged()
         {
+            InvalidateMeasure();
             ForceLayout();
         }
 
@@ -89,7 +90,7 @@ namespace BelneZa.UI
             var minimumHeight = 0.0;
             var maxColHeight = 0.0;
 
-            foreach (var child in Children)
+            foreach (var child in Children.Where(c => c.IsVisible))
             {
                 var request = child.Measure(widthConstraint, heightConstraint);
 
@@ -112,11 +113,11 @@ namespace BelneZa.UI
             }
 
             // With several columns, the reported height is that of the tallest column, and the
-            // width is the widest child times the number of columns.
+            // width is the widest child times the number of columns, plus SpacingX between them.
             if (columns > 1)
             {
                 colHeight = Math.Max(colHeight, maxColHeight);
-                totalWidth *= columns;
+                totalWidth = totalWidth * columns + (columns - 1) * SpacingX;
             }
 
             return new SizeRequest(new Size(totalWidth, colHeight), new Size(minimumWidth, minimumHeight));
@@ -138,7 +139,7 @@ namespace BelneZa.UI
             // which is 0.
             int n = 1;
 
-            foreach (var child in Children)
+            foreach (var child in Children.Where(c => c.IsVisible))
             {
                 var request = child.Measure(widthConstraint, heightConstraint);
 
@@ -154,7 +155,8 @@ namespace BelneZa.UI
                     nextWidth += SpacingX;
                 }
 
-                if (nextWidth > widthConstraint)
+                // A child too wide for the row it starts is kept in that row.
+                if (nextWidth > widthConstraint && !isRowStart)
                 {
                     isRowStart = true;
                     rowWidth = 0;
@@ -226,7 +228,7 @@ namespace BelneZa.UI
                     var childHeight = request.Request.Height;
 
                     // The right edge is width + x because xPos starts at x, not at 0.
-                    if (xPos + childWidth > width + x)
+                    if (xPos + childWidth > width + x && xPos > x)
                     {
                         xPos = x;
                         yPos += maxItemHeight + SpacingY;
