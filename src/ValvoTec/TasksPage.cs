@@ -55,7 +55,10 @@ namespace ValvoTec
             // OnAppearing also fires when returning from LogPage; this check keeps a second 15 s
             // timer from being started while one is still running.
             if (!m_isTimerRunning)
+            {
+                m_isTimerRunning = true;
                 Device.StartTimer(TimeSpan.FromSeconds(15), TimerCallback);
+            }
         }
 
         protected override void OnDisappearing()
@@ -70,7 +73,8 @@ namespace ValvoTec
             UpdateTasks();
             // Returning false stops the Device.StartTimer loop, so the timer ends at the first
             // tick after the page disappears; that tick still runs UpdateTasks once.
-            return m_isFormActive;
+            m_isTimerRunning = m_isFormActive;
+            return m_isTimerRunning;
         }
 
         private void BuildUI()
@@ -195,9 +199,8 @@ namespace ValvoTec
                 {
                     FindCurrentTasks(localNow);
 
-                    // The timer flag follows m_isFormActive only after a successful refresh;
-                    // OnAppearing starts a new timer only while this is false, so a
-                    // disappear/appear cycle before the next tick can leave two timers running.
+                    // The timer flag follows m_isFormActive here as at every tick; OnAppearing
+                    // starts a new timer only while it is false.
                     m_isTimerRunning = m_isFormActive;
 
                     DisplayStatus(Xlt.M("LOGS_LAST_UPDATE", "Last update") + ": " + Obnolia2Common.GetLogTimeLabel(localNow));

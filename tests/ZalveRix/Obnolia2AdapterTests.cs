@@ -12,9 +12,11 @@ namespace Tests.ZalveRix
     {
         private readonly Obnolia2DataAdapter m_adapter = new Obnolia2DataAdapter();
         private readonly List<string> m_errors = new List<string>();
+        private readonly StandInFixture m_fixture;
 
         public Obnolia2AdapterTests(StandInFixture fixture)
         {
+            m_fixture = fixture;
             m_adapter.SetHost(fixture.Server.BaseUrl.TrimEnd('/'));
             m_adapter.Error += (s, e) => m_errors.Add(e.Message);
         }
@@ -142,6 +144,8 @@ namespace Tests.ZalveRix
             explorer.ParseText(m_adapter.GetAllEquipmentAtLocation(101).Result);
             Assert.Equal(2, explorer.Count());
             Assert.Equal("Walk-in cooler", explorer.GetEquipment()[0].equipment.equipmentType.name);
+            Assert.ThrowsAny<Newtonsoft.Json.JsonException>(() => explorer.ParseText("{\"id\":390}"));
+            Assert.Equal(0, explorer.Count());
         }
 
         [Fact]
@@ -149,6 +153,9 @@ namespace Tests.ZalveRix
         {
             Assert.Null(m_adapter.GetDailyRoutine(DateTime.Now).Result);
             Assert.Contains("No user logged in", m_errors);
+            var endpoints = new Obnolia2Endpoints();
+            endpoints.SetHost(m_fixture.Server.BaseUrl.TrimEnd('/'));
+            Assert.Equal(0L, (long)endpoints.GetTaskLogId(DateTime.Now, 5001).Result.data);
         }
     }
 }

@@ -245,6 +245,7 @@ namespace ZalveRix.Obnolia2
             }
             catch (Exception ex)
             {
+                resp.status.Success = false;
                 resp.status.ErrorMessage = "GUP : " + ex.Message;
             }
 
@@ -332,7 +333,7 @@ namespace ZalveRix.Obnolia2
         {
             var resp = new Obnolia2EndpointResponse();
             // Defaults to 0, so callers reading data as a long get 0 when the id cannot be found.
-            resp.data = 0;
+            resp.data = 0L;
             
             try
             {

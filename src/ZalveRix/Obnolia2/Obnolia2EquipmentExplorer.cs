@@ -18,8 +18,8 @@ namespace ZalveRix.Obnolia2
 		}
 
 		/// <summary>
-		/// Blank text clears the list. On a parse failure the exception is swallowed and the
-		/// previous list is left as it was.
+		/// Blank text clears the list. On a parse failure the list is cleared too and the exception
+		/// is passed on to the caller.
 		/// </summary>
 		public void ParseText(string text)
 		{
@@ -42,7 +42,8 @@ namespace ZalveRix.Obnolia2
 			}
 			catch (Exception)
 			{
-				// Note: Not handling this for now.
+				m_equipment = null;
+				throw;
 			}
 		}
 
