@@ -123,7 +123,7 @@ namespace EldeLio.Gateways
 
             // Only the first Wi-Fi slot and the DNS servers are sent, together with the
             // operational mode. The second Wi-Fi slot on the gateway is left as it is.
-            AddConfigItem(bw, EGatewayConfigItems.WifiAuth_1, (byte)(int)config.WifiAuthType_1);
+            AddConfigItem(bw, EGatewayConfigItems.WifiAuth_1, (byte)config.WifiAuthType_1);
             AddConfigItem(bw, EGatewayConfigItems.WifiSSID_1, config.WifiSsid_1, 32);
             AddConfigItem(bw, EGatewayConfigItems.WifiPassword_1, config.WifiPassword_1, 63);
             AddConfigItem(bw, EGatewayConfigItems.WifiDHCPEnable_1, config.WifiDhcpEnabled_1);
@@ -255,7 +255,7 @@ namespace EldeLio.Gateways
         /// <param name="config"></param>
         private static void OutputCustomerWiFi(BinaryWriter bw, GatewayConfig config)
         {
-            AddConfigItem(bw, EGatewayConfigItems.WifiAuth_1, (byte)(int)config.WifiAuthType_1);
+            AddConfigItem(bw, EGatewayConfigItems.WifiAuth_1, (byte)config.WifiAuthType_1);
             AddConfigItem(bw, EGatewayConfigItems.WifiSSID_1, config.WifiSsid_1, 32);
             AddConfigItem(bw, EGatewayConfigItems.WifiPassword_1, config.WifiPassword_1, 63);
             AddConfigItem(bw, EGatewayConfigItems.WifiDHCPEnable_1, config.WifiDhcpEnabled_1);
@@ -263,7 +263,7 @@ namespace EldeLio.Gateways
             AddConfigItem(bw, EGatewayConfigItems.WifiIPMask_1, config.WifiIPMask_1, 15);
             AddConfigItem(bw, EGatewayConfigItems.WifiGateway_1, config.WifiGateway_1, 15);
 
-            AddConfigItem(bw, EGatewayConfigItems.WifiAuth_2, (byte)(int)config.WifiAuthType_2);
+            AddConfigItem(bw, EGatewayConfigItems.WifiAuth_2, (byte)config.WifiAuthType_2);
             AddConfigItem(bw, EGatewayConfigItems.WifiSSID_2, config.WifiSsid_2, 32);
             AddConfigItem(bw, EGatewayConfigItems.WifiPassword_2, config.WifiPassword_2, 63);
             AddConfigItem(bw, EGatewayConfigItems.WifiDHCPEnable_2, config.WifiDhcpEnabled_2);

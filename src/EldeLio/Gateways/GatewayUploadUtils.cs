@@ -58,11 +58,9 @@ namespace EldeLio.Gateways
             BinUtils.UInt32ToPayloadBytes(epoch, temp, 0);
             ms.Write(temp, 0, 4);
 
-            // Must match WaspStats.WaspStatsSize, or BuildStatsBuffer returns without writing and
-            // 23 zero bytes are sent.
-            temp= new byte[23];
+            temp= new byte[WaspStats.WaspStatsSize];
             stats.BuildStatsBuffer(temp);
-            ms.Write(temp, 0, 23);
+            ms.Write(temp, 0, WaspStats.WaspStatsSize);
         }
 
         // no stats

@@ -78,34 +78,34 @@ namespace EldeLio.Gateways
             return string.Format("{0}.{1}.{2}", m_versionMajor, m_versionMinor, m_versionBuild);
         }
 
-        public void BuildStatsBuffer(byte[] bff)
+        public void BuildStatsBuffer(byte[] buffer)
         {
             // A short or null buffer is left untouched without error.
-            if (bff == null || bff.Length < WaspStatsSize) return;            // guaranteed size
+            if (buffer == null || buffer.Length < WaspStatsSize) return;            // guaranteed size
 
-            bff[0]= m_versionMajor;
-            bff[1]= m_versionMinor;
-            bff[2]= (byte)m_versionBuild;
+            buffer[WASP_STAT_OFS_VERSION]= m_versionMajor;
+            buffer[WASP_STAT_OFS_VERSION + 1]= m_versionMinor;
+            buffer[WASP_STAT_OFS_VERSION + 2]= (byte)m_versionBuild;
             // The build is written low byte first at offsets 2 and 3.
-            bff[3]= (byte)(m_versionBuild >> 8);
+            buffer[WASP_STAT_OFS_VERSION + 3]= (byte)(m_versionBuild >> 8);
 
             // TickCount wraps, and the unsigned subtraction keeps the elapsed time right across
             // one wrap.
             uint crrClock= (uint) Environment.TickCount;
-            BinUtils.UInt32ToPayloadBytes(crrClock, bff, 4);
+            BinUtils.UInt32ToPayloadBytes(crrClock, buffer, WASP_STAT_OFS_CLOCK);
             // Seconds since ResetStats, capped at 65535 to fit the 2-byte field at offset 8.
             uint fromLast= (crrClock - (uint) m_lastClock) / 1000;
-            var abs= (ushort) (fromLast > ushort.MaxValue ? ushort.MaxValue : fromLast);
-            BinUtils.UInt16ToPayloadBytes(abs, bff, 8);
+            var totTime= (ushort) (fromLast > ushort.MaxValue ? ushort.MaxValue : fromLast);
+            BinUtils.UInt16ToPayloadBytes(totTime, buffer, WASP_STAT_OFS_TOT_TIME);
 
-            BinUtils.UInt16ToPayloadBytes(m_totDiscovered, bff, WASP_STAT_OFS_TOT_DISCOVERED);
-            bff[WASP_STAT_OFS_MAX_DISCOVERED]= m_maxDiscovered;
-            BinUtils.UInt16ToPayloadBytes(m_totRecords, bff, WASP_STAT_OFS_TOT_RECORDS);
-            BinUtils.UInt16ToPayloadBytes(m_totUploads, bff, WASP_STAT_OFS_TOT_UPLOADS);
-            BinUtils.UInt16ToPayloadBytes(m_connErrors, bff, WASP_STAT_OFS_CONN_ERRORS);
-            BinUtils.UInt16ToPayloadBytes(m_sendErrors, bff, WASP_STAT_OFS_SEND_ERRORS);
-            bff[WASP_STAT_OFS_MODEM_RESETS]= m_modemResets;
-            bff[WASP_STAT_OFS_RSSI]= m_rssi;
+            BinUtils.UInt16ToPayloadBytes(m_totDiscovered, buffer, WASP_STAT_OFS_TOT_DISCOVERED);
+            buffer[WASP_STAT_OFS_MAX_DISCOVERED]= m_maxDiscovered;
+            BinUtils.UInt16ToPayloadBytes(m_totRecords, buffer, WASP_STAT_OFS_TOT_RECORDS);
+            BinUtils.UInt16ToPayloadBytes(m_totUploads, buffer, WASP_STAT_OFS_TOT_UPLOADS);
+            BinUtils.UInt16ToPayloadBytes(m_connErrors, buffer, WASP_STAT_OFS_CONN_ERRORS);
+            BinUtils.UInt16ToPayloadBytes(m_sendErrors, buffer, WASP_STAT_OFS_SEND_ERRORS);
+            buffer[WASP_STAT_OFS_MODEM_RESETS]= m_modemResets;
+            buffer[WASP_STAT_OFS_RSSI]= m_rssi;
         }
 
         public void ResetStats()

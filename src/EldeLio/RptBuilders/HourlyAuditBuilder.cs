@@ -92,7 +92,7 @@ namespace EldeLio.RptBuilders
                 dec2 = System.Math.Round(TemperatureUtils.GetTemperatureInUnits(prof.TempWarningTo, iscelsius, true),0);
             }
             var units = TemperatureUtils.GetUnitsLabel(iscelsius);
-            res = $"{dec1}{units} {"to"} {dec2}{units}";
+            res = $"{dec1}{units} to {dec2}{units}";
             return res;
         }
         /// <summary>
@@ -135,7 +135,7 @@ namespace EldeLio.RptBuilders
                 dec2 = System.Math.Round(TemperatureUtils.GetTemperatureInUnits(warn2, iscelsius, true),0);
             }
             var units = TemperatureUtils.GetUnitsLabel(iscelsius);
-            res = $"{dec1}{units} {"to"} {dec2}{units}";
+            res = $"{dec1}{units} to {dec2}{units}";
             return res;
         }
 
@@ -350,8 +350,8 @@ namespace EldeLio.RptBuilders
             var res = "";
             if (sPointListItem != null)
             {
-                var droomkey = sPointListItem.SPDetails.SP.AdminDataRangePKey;
-                if (droomkey != null && droomkey > 0)
+                var dataRangeKey = sPointListItem.SPDetails.SP.AdminDataRangePKey;
+                if (dataRangeKey != null && dataRangeKey > 0)
                 {
                     // The DataRange property itself is not checked here. If it were null, the call
                     // would fall into the profile branch with a null prof.

@@ -15,7 +15,7 @@ namespace EldeLio.Utils
         {
             DateTime BaseDate = new DateTime(1970, 1, 1, 0, 0, 0, DateTimeKind.Utc);
 
-            DateTime recTime = BaseDate.AddSeconds((double)epochSeconds);
+            DateTime recTime = BaseDate.AddSeconds(epochSeconds);
 
             return recTime;
         }

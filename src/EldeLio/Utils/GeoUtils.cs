@@ -61,7 +61,7 @@ namespace EldeLio.Utils
         {
             // Haversine great-circle distance on a sphere of radius EarthRadiusKm. One degree of
             // latitude gives about 6376.5 * 0.017453 = 111.29 km. Identical points give 0.
-            double degreesToRadians = (Math.PI / (double)180);
+            double degreesToRadians = (Math.PI / 180.0);
 
             double latRad1 = (lat1 * degreesToRadians);
             double longRad1 = (long1 * degreesToRadians);
@@ -77,7 +77,7 @@ namespace EldeLio.Utils
             // near-antipodal separations.
             double theta = (2 * Math.Atan2(Math.Sqrt(aSin), Math.Sqrt(1 - aSin)));
 
-            double convert = (double)(EarthRadiusKm * theta);
+            double convert = EarthRadiusKm * theta;
 
             return convert;
         }

@@ -27,17 +27,17 @@ namespace EldeLio.Utils
             {
                 precision = 8;
             }
-            double roundingContant1 = 1;
-            double roundingContant2 = 0.5;
+            double roundingConstant1 = 1;
+            double roundingConstant2 = 0.5;
             for (int n = 0; n < precision; n++)
             {
-                roundingContant1 *= 10.0;
-                roundingContant2 /= 10.0;
+                roundingConstant1 *= 10.0;
+                roundingConstant2 /= 10.0;
             }
 
             // Adds half a unit of the last kept digit and floors. With precision 2, 1.234 becomes
             // (1.234 + 0.005) * 100 = 123.9, then 123, then 1.23; -1.234 gives -122.9, -123, -1.23.
-            double result = Math.Floor((value + roundingContant2) * roundingContant1) / roundingContant1;
+            double result = Math.Floor((value + roundingConstant2) * roundingConstant1) / roundingConstant1;
             return result;
         }
 

@@ -129,7 +129,7 @@ namespace EldeLio.Models.AdminObjects
                         ,EPermissionEntity.ReportHACCPDailyDetailLog
                         ,EPermissionEntity.ReportHACCPUnitDetailLog
                     };
-            List<EPermissionEntity> SensorPermissons = new List<EPermissionEntity>
+            List<EPermissionEntity> SensorPermissions = new List<EPermissionEntity>
                     {
                         EPermissionEntity.SensorNav
                     };
@@ -185,7 +185,7 @@ namespace EldeLio.Models.AdminObjects
                 }
                 if (UserRoles.RoleViewSensors)
                 {
-                    EPermissionEntity t5 = SensorPermissons.Find(o => o == permissionEntity);
+                    EPermissionEntity t5 = SensorPermissions.Find(o => o == permissionEntity);
                     if (t5 != 0)
                     {
                         hasPermissionAccount = true;

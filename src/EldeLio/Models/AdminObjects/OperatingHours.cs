@@ -34,10 +34,10 @@ namespace EldeLio.Models.AdminObjects
                 bool ret = false;
 
                 // find corresponding Tz
-                var est = TimeZoneInfo.FindSystemTimeZoneById(tZoneID);
-                var estTime = TimeZoneInfo.ConvertTimeFromUtc(timeUtc, est);
+                var timeZone = TimeZoneInfo.FindSystemTimeZoneById(tZoneID);
+                var localTime = TimeZoneInfo.ConvertTimeFromUtc(timeUtc, timeZone);
 
-                int sday = (int)estTime.DayOfWeek;
+                int sday = (int)localTime.DayOfWeek;
                 int tday; // yesterday zero adjusted id
                 // Sunday wraps back to Saturday, index 6, as the previous day.
                 if (sday == 0)
@@ -49,7 +49,7 @@ namespace EldeLio.Models.AdminObjects
                     tday = sday - 1;
                 }
                 // 14:05 becomes 1405, comparable with the stored start and end values.
-                int sTime = (estTime.Hour * 100) + estTime.Minute;
+                int sTime = (localTime.Hour * 100) + localTime.Minute;
 
                 // The start bound is exclusive, so the exact opening minute is outside the window.
                 if ((operatingHours[sday] != null) && (operatingHours[sday].StartTime < sTime))
