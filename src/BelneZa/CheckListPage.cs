@@ -382,17 +382,17 @@ namespace BelneZa
 			NavigationPage.SetHasNavigationBar(this, true);
 
 			// Top padding is 4, or 24 on iOS.
-			int folkPad = 4;
+			int topPad = 4;
 
 			if (Device.RuntimePlatform == Device.iOS)
 			{
-				folkPad += 20;
+				topPad += 20;
 			}
 
 			var mainPanel = new StackLayout
 			{
 				HorizontalOptions = LayoutOptions.FillAndExpand,
-				Padding = new Thickness(4, folkPad, 4, 0)
+				Padding = new Thickness(4, topPad, 4, 0)
 			};
 
 			m_listView = new ListView

@@ -20,11 +20,7 @@ namespace BelneZa
         public const int REC_DOWNLOAD_STEP_3_INIT = 3;
         public const int REC_DOWNLOAD_STEP_4_DATA = 4;
         public const int REC_DOWNLOAD_STEP_5_ACK = 5;
-        /// <summary>
-        /// Value 6 is separate from the ack step, so the two are told apart by value even though
-        /// both names say step 5.
-        /// </summary>
-        public const int REC_DOWNLOAD_STEP_5_ERASE = 6;
+        public const int REC_DOWNLOAD_STEP_6_ERASE = 6;
 
 
         public class DownloadFinishedEventArgs : EventArgs
@@ -250,7 +246,7 @@ namespace BelneZa
         private void EraseRdb()
         {
             ShowFeedback("Erasing records database...");
-            m_downloadStep = REC_DOWNLOAD_STEP_5_ERASE;
+            m_downloadStep = REC_DOWNLOAD_STEP_6_ERASE;
             m_ble.BnSensor?.SendComplexCommand(0, 36);
         }
         
@@ -324,7 +320,7 @@ namespace BelneZa
                 ShowFeedback("Downloaded data acknowledged");
                 SignalDownloadComplete(true);
             }
-            else if (m_downloadStep == REC_DOWNLOAD_STEP_5_ERASE)
+            else if (m_downloadStep == REC_DOWNLOAD_STEP_6_ERASE)
             {
                 ShowFeedback("Downloaded data erased");
                 SignalDownloadComplete(true);
@@ -395,8 +391,8 @@ namespace BelneZa
             Array.Copy(buff, 0, m_byteBuffer, 10, 6);
 
             // Next 6 B: gateway addr, use regId (e.g. Bluetooth Address)
-            ulong num = (ulong)AppCache.Settings.LocalAddress;
-            buff = BitConverter.GetBytes(num);
+            ulong localAddress = (ulong)AppCache.Settings.LocalAddress;
+            buff = BitConverter.GetBytes(localAddress);
             Array.Copy(buff, 0, m_byteBuffer, 16, 6);
 
             // Last 4 B: dwn epoch

@@ -62,14 +62,14 @@ namespace BelneZa
             AcceptTemperatureButton.Clicked += AcceptButtonClicked;
             ToggleUnitOption.Clicked += ToggleTempUnitsOptionClicked;
             ProbeButton.Clicked += SelectNextProbeClicked;
-            TapGestureRecognizer manualTempInputGestureReconizer = new TapGestureRecognizer();
-            manualTempInputGestureReconizer.NumberOfTapsRequired = 1;
-            manualTempInputGestureReconizer.Tapped += (s, e) => { ManualTemperatureClicked(); };
-            ManualInputImage.GestureRecognizers.Add(manualTempInputGestureReconizer);
-            TapGestureRecognizer generateRandomTempGestureReconizer = new TapGestureRecognizer();
-            generateRandomTempGestureReconizer.NumberOfTapsRequired = 1;
-            generateRandomTempGestureReconizer.Tapped += (s, e) => { GenerateRandomTemperature(); };
-            TemperatureLabel.GestureRecognizers.Add(generateRandomTempGestureReconizer);
+            TapGestureRecognizer manualTempInputGestureRecognizer = new TapGestureRecognizer();
+            manualTempInputGestureRecognizer.NumberOfTapsRequired = 1;
+            manualTempInputGestureRecognizer.Tapped += (s, e) => { ManualTemperatureClicked(); };
+            ManualInputImage.GestureRecognizers.Add(manualTempInputGestureRecognizer);
+            TapGestureRecognizer generateRandomTempGestureRecognizer = new TapGestureRecognizer();
+            generateRandomTempGestureRecognizer.NumberOfTapsRequired = 1;
+            generateRandomTempGestureRecognizer.Tapped += (s, e) => { GenerateRandomTemperature(); };
+            TemperatureLabel.GestureRecognizers.Add(generateRandomTempGestureRecognizer);
             m_canScan = false;
             m_cycle = 0;
             m_cyclesWithNoDiscoveredProbes = 0;
@@ -417,10 +417,10 @@ namespace BelneZa
             ProbeInfoLabel.FontSize = Uis.NormalFontSize;
             StatusLabel.FontSize = Uis.MicroFontSize;
             // 48 units at scale 1, grown with the UI scale.
-            ProductImage.WidthRequest = (double)(32 * 1.5) * Uis.Scale;
-            ProductImage.HeightRequest = (double)(32 * 1.5) * Uis.Scale;
-            ManualInputImage.WidthRequest = (double)(32 * 1.0) * Uis.Scale;
-            ManualInputImage.HeightRequest = (double)(32 * 1.0) * Uis.Scale;
+            ProductImage.WidthRequest = 32 * 1.5 * Uis.Scale;
+            ProductImage.HeightRequest = 32 * 1.5 * Uis.Scale;
+            ManualInputImage.WidthRequest = 32 * 1.0 * Uis.Scale;
+            ManualInputImage.HeightRequest = 32 * 1.0 * Uis.Scale;
             EmptyMesurementButton.FontSize = Uis.NormalFontSize;
             AcceptTemperatureButton.FontSize = Uis.NormalFontSize;
             ProbeButton.FontSize = Uis.NormalFontSize;
@@ -453,7 +453,7 @@ namespace BelneZa
         {
             Device.BeginInvokeOnMainThread(() =>
             {
-                if (!TemperatureUtils.IsTempValid((double)m_tempCelsius))
+                if (!TemperatureUtils.IsTempValid(m_tempCelsius))
                 {
                     TemperatureLabel.Text = "-- " + TemperatureUtils.GetUnitsLabel(m_parameters.ViewCelsius);
                     TemperatureStateLabel.Text = "";
@@ -499,7 +499,7 @@ namespace BelneZa
         {
             if (m_parameters.ProductImageBytes != null)
             {
-                ProductImage.Source = ImageSource.FromStream((Func<Stream>)(() => { return new MemoryStream(m_parameters.ProductImageBytes); }));
+                ProductImage.Source = ImageSource.FromStream(() => { return new MemoryStream(m_parameters.ProductImageBytes); });
                 ProductImage.IsVisible = true;
             }
             else if (!string.IsNullOrWhiteSpace(m_parameters.ProductImageSource))
@@ -538,7 +538,7 @@ namespace BelneZa
                     }
                     else
                     {
-                        ProbeInfoLabel.Text = AddressUtils.LongToHex((long?)m_activeProbe, AddressUtils.HexAddressSyntax.Smart);
+                        ProbeInfoLabel.Text = AddressUtils.LongToHex(m_activeProbe, AddressUtils.HexAddressSyntax.Smart);
                         if (m_parameters.ShowBattery && m_activeProbeBattery > 0)
                             ProbeInfoLabel.Text += " (" + Xlt.M("WORD_BATTERY", "battery") + ": " + ((m_activeProbeBattery > 100) ? 100 : m_activeProbeBattery) + "%)";
                     }
@@ -749,9 +749,9 @@ namespace BelneZa
             // The range is widened by 20% of its span on each side, so out-of-range results also
             // occur. For example, limits 0 and 5 give -1 to 6, and with no limits -20 to 70
             // becomes -38 to 88.
-            double middle = (highLimit - lowLimit);
-            lowLimit = lowLimit - (middle * 0.2);
-            highLimit = highLimit + (middle * 0.2);
+            double span = (highLimit - lowLimit);
+            lowLimit = lowLimit - (span * 0.2);
+            highLimit = highLimit + (span * 0.2);
             double randomTemp = random.NextDouble();
             randomTemp *= (highLimit - lowLimit);
             randomTemp += lowLimit;

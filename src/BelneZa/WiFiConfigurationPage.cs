@@ -4,7 +4,6 @@ using System.Threading.Tasks;
 using EldeLio.AppUtils;
 using EldeLio.HbUtils;
 using EldeLio.Utils;
-using Utils = EldeLio.Utils;
 using Xamarin.Forms;
 
 
@@ -62,9 +61,9 @@ namespace BelneZa {
 
             // ... Toolbar
             NavigationPage.SetHasBackButton(this, true);
-            Title = Utils.Xlt.M("GW_WIFI_CONFIG", "Wi-Fi Configuration");
+            Title = Xlt.M("GW_WIFI_CONFIG", "Wi-Fi Configuration");
 
-            AddLogLine(Utils.Xlt.M("WORD_READY", "Ready"));
+            AddLogLine(Xlt.M("WORD_READY", "Ready"));
             UIUtils.Buttonize(m_startButton, 2, 2);
             UIUtils.Buttonize(m_stopButton, 2, 2);
             m_startButton.Clicked += StartConfiguring;
@@ -96,7 +95,7 @@ namespace BelneZa {
         }
 
         void StopConfiguring(object sender, EventArgs e) {
-            StopAdvertising(Utils.Xlt.M("GW_INTERRUPTED", "Interrupted"));
+            StopAdvertising(Xlt.M("GW_INTERRUPTED", "Interrupted"));
         }
 
         void EditConfiguration() {
@@ -155,19 +154,19 @@ namespace BelneZa {
         void ShowConfiguration() {
             Device.BeginInvokeOnMainThread(() => {
                 m_detailsGrid.Children.Clear();
-                SetGridDetail(0, Utils.Xlt.M("GW_OPT_DEV_SN", "Device SN"), AppCache.Settings.BtWaspFullSettings.WaspAddrFilter);
-                SetGridDetail(1, Utils.Xlt.M("GW_OPT_SSID", "Wi-Fi SSID"), AppCache.Settings.BtWaspFullSettings.Ssid);
-                SetGridDetail(2, Utils.Xlt.M("GW_OPT_SSID_LEN", "SSID length"), "" + AppCache.Settings.BtWaspFullSettings.Ssid.Length);
-                SetGridDetail(3, Utils.Xlt.M("GW_OPT_PASS", "Wi-Fi password"), new string('*', AppCache.Settings.BtWaspFullSettings.Pass.Length));
-                SetGridDetail(4, Utils.Xlt.M("GW_OPT_PASS_LEN", "Password length"), "" + AppCache.Settings.BtWaspFullSettings.Pass.Length);
-                SetGridDetail(5, Utils.Xlt.M("GW_OPT_STYPE", "Security type"), AppCache.Settings.BtWaspFullSettings.SecurityTypeLabel());
-                SetGridDetail(6, Utils.Xlt.M("GW_OPT_IPADDR", "IP address"), AppCache.Settings.BtWaspFullSettings.GetIpAddressLabel());
-                SetGridDetail(7, Utils.Xlt.M("GW_OPT_SEND_ITV", "Sending interval"), "" + AppCache.Settings.BtWaspFullSettings.SendInterval + " min");
+                SetGridDetail(0, Xlt.M("GW_OPT_DEV_SN", "Device SN"), AppCache.Settings.BtWaspFullSettings.WaspAddrFilter);
+                SetGridDetail(1, Xlt.M("GW_OPT_SSID", "Wi-Fi SSID"), AppCache.Settings.BtWaspFullSettings.Ssid);
+                SetGridDetail(2, Xlt.M("GW_OPT_SSID_LEN", "SSID length"), "" + AppCache.Settings.BtWaspFullSettings.Ssid.Length);
+                SetGridDetail(3, Xlt.M("GW_OPT_PASS", "Wi-Fi password"), new string('*', AppCache.Settings.BtWaspFullSettings.Pass.Length));
+                SetGridDetail(4, Xlt.M("GW_OPT_PASS_LEN", "Password length"), "" + AppCache.Settings.BtWaspFullSettings.Pass.Length);
+                SetGridDetail(5, Xlt.M("GW_OPT_STYPE", "Security type"), AppCache.Settings.BtWaspFullSettings.SecurityTypeLabel());
+                SetGridDetail(6, Xlt.M("GW_OPT_IPADDR", "IP address"), AppCache.Settings.BtWaspFullSettings.GetIpAddressLabel());
+                SetGridDetail(7, Xlt.M("GW_OPT_SEND_ITV", "Sending interval"), "" + AppCache.Settings.BtWaspFullSettings.SendInterval + " min");
                 // The feature flag is shown as an upper-case "Yes" and a plain "No".
-                SetGridDetail(8, Utils.Xlt.M("GW_OPT_IS_DISCONN", "Is disconnecting"),
+                SetGridDetail(8, Xlt.M("GW_OPT_IS_DISCONN", "Is disconnecting"),
                     AppCache.Settings.BtWaspFullSettings.HasFeature(1u) ? 
-                    Utils.Xlt.M("WORD_YES", "Yes").ToUpper() : 
-                    Utils.Xlt.M("WORD_NO", "No"));
+                    Xlt.M("WORD_YES", "Yes").ToUpper() : 
+                    Xlt.M("WORD_NO", "No"));
             });
         }
 
@@ -203,11 +202,11 @@ namespace BelneZa {
             };
 
             m_startButton = new Button {
-                Text = Utils.Xlt.M("WORD_START", "Start"),
+                Text = Xlt.M("WORD_START", "Start"),
                 FontSize = Uis.BigFontSize
             };
             m_stopButton = new Button {
-                Text = Utils.Xlt.M("WORD_STOP", "Stop"),
+                Text = Xlt.M("WORD_STOP", "Stop"),
                 FontSize = Uis.BigFontSize
             };
             Grid buttonsGrid = new Grid {
@@ -255,7 +254,7 @@ namespace BelneZa {
             Content = stackLayout;
 
             // ... Toolbar
-            var editConfig = new ToolbarItem(Utils.Xlt.M("WORD_EDIT", "Edit"), null, EditConfiguration) {
+            var editConfig = new ToolbarItem(Xlt.M("WORD_EDIT", "Edit"), null, EditConfiguration) {
                 Order = ToolbarItemOrder.Primary
             };
             ToolbarItems.Add(editConfig);
@@ -275,7 +274,7 @@ namespace BelneZa {
                 return;
             }
             if (!m_ble.IsBluetoothPoweredOn()) {
-                AddLogLine(Utils.Xlt.M("GW_BT_IS_OFF", "Bluetooth not powered on"));
+                AddLogLine(Xlt.M("GW_BT_IS_OFF", "Bluetooth not powered on"));
                 return;
             }
 
@@ -285,7 +284,7 @@ namespace BelneZa {
             ShowConfiguration();
 
             m_packets = AppCache.Settings.BtWaspFullSettings.BuildConfigPackets();
-            AddLogLine(string.Format(Utils.Xlt.M("GW_PREPARED_PACKETS", "Prepared {0} configuration packets"), m_packets.Count));
+            AddLogLine(string.Format(Xlt.M("GW_PREPARED_PACKETS", "Prepared {0} configuration packets"), m_packets.Count));
 
             // All step counters are reset, so a new Start always begins with the header, even
             // after an interrupted run.
@@ -296,7 +295,7 @@ namespace BelneZa {
             m_sendStep = EAdvertisingStep.None;
             m_progressBar.Progress = 0;
 
-            LockUI(true, Utils.Xlt.M("GW_CFG_IN_PROGRESS", "Configuration in progress"));
+            LockUI(true, Xlt.M("GW_CFG_IN_PROGRESS", "Configuration in progress"));
 
             // Each tick is posted to the main thread because AdvertisingTick updates the progress
             // bar and the labels directly.
@@ -310,7 +309,7 @@ namespace BelneZa {
                 });
             }
 
-            AddLogLine(Utils.Xlt.M("WORD_READY", "Ready"));
+            AddLogLine(Xlt.M("WORD_READY", "Ready"));
         }
 
 
@@ -395,23 +394,23 @@ namespace BelneZa {
                         string error;
                         if (m_ble.StartAdvertising(packetDesc, out error)) {
                             AddLogLine($" >> [{loggedPacket}]");
-                            string info = m_sendStep == EAdvertisingStep.Header ? Utils.Xlt.M("GW_CFG_HEADER", "Configuration start") : m_packets[m_packetToSend].PacketName;
+                            string info = m_sendStep == EAdvertisingStep.Header ? Xlt.M("GW_CFG_HEADER", "Configuration start") : m_packets[m_packetToSend].PacketName;
                             if (m_sendStep == EAdvertisingStep.Packet) {
                                 info += $" {m_packetToSend + 1}/{m_packets.Count}";
                             }
                             AddLogLine(info);
                         }
                         else {
-                            AddLogLine(Utils.Xlt.M("GW_CFG_ADV_ERROR", "ERROR, BLE advertising failed"));
+                            AddLogLine(Xlt.M("GW_CFG_ADV_ERROR", "ERROR, BLE advertising failed"));
                             // A failed advertisement ends the whole run. The step counters are
                             // only reset on the next Start.
-                            StopAdvertising(Utils.Xlt.M("WORD_READY", "Ready"));
-                            UIUtils.ShowError(error ?? Utils.Xlt.M("WORD_ERROR", "Error"), 2000);
+                            StopAdvertising(Xlt.M("WORD_READY", "Ready"));
+                            UIUtils.ShowError(error ?? Xlt.M("WORD_ERROR", "Error"), 2000);
                         }
                     }
                 }
                 else {
-                    StopAdvertising(Utils.Xlt.M("WORD_READY", "Ready"));
+                    StopAdvertising(Xlt.M("WORD_READY", "Ready"));
                 }
             }
         }

@@ -2,7 +2,6 @@ using System;
 using EldeLio.AppUtils;
 using EldeLio.HbUtils;
 using EldeLio.Utils;
-using Utils = EldeLio.Utils;
 using System.Collections.ObjectModel;
 using Xamarin.Forms;
 
@@ -63,7 +62,7 @@ namespace BelneZa {
         #region User interface operation
 
         void TranslateUi() {
-            Title = Utils.Xlt.M("GW_OPT_IPADDR", "IP address");
+            Title = Xlt.M("GW_OPT_IPADDR", "IP address");
         }
 
         void AcceptButtonOnClicked(object sender, EventArgs eventArgs) {
@@ -105,19 +104,19 @@ namespace BelneZa {
             string value = GetItemValue(index);
             switch (index) {
                 case ItemIpType:
-                    label = Utils.Xlt.M("GW_OPT_IPTYPE", "IP type");
+                    label = Xlt.M("GW_OPT_IPTYPE", "IP type");
                     break;
                 case ItemIpAddress:
-                    label = Utils.Xlt.M("GW_OPT_IPADDR", "IP address");
+                    label = Xlt.M("GW_OPT_IPADDR", "IP address");
                     break;
                 case ItemMask:
-                    label = Utils.Xlt.M("GW_OPT_NETMASK", "Subnet mask");
+                    label = Xlt.M("GW_OPT_NETMASK", "Subnet mask");
                     break;
                 case ItemGateway:
-                    label = Utils.Xlt.M("GW_OPT_DFTGATEWAY", "Default gateway");
+                    label = Xlt.M("GW_OPT_DFTGATEWAY", "Default gateway");
                     break;
                 default:
-                    label = "<" + Utils.Xlt.M("WORD_ERROR", "error") + ">";
+                    label = "<" + Xlt.M("WORD_ERROR", "error") + ">";
                     break;
             }
 
@@ -135,7 +134,7 @@ namespace BelneZa {
             string retval = string.Empty;
             switch (key) {
                 case ItemIpType:
-                    retval = m_settings.IsDhcp ? Utils.Xlt.M("GW_ADDR_DHCP", "Dynamic (DHCP)") : Utils.Xlt.M("GW_ADDR_STATIC", "Static");
+                    retval = m_settings.IsDhcp ? Xlt.M("GW_ADDR_DHCP", "Dynamic (DHCP)") : Xlt.M("GW_ADDR_STATIC", "Static");
                     break;
                 case ItemIpAddress:
                     retval = m_settings.StaticIp;
@@ -178,7 +177,7 @@ namespace BelneZa {
 
 
         async void GetIPAddress() {
-            string value = await UIUtils.InputText(Utils.Xlt.M("GW_ENTER_IP", "Enter the static IP"), "",
+            string value = await UIUtils.InputText(Xlt.M("GW_ENTER_IP", "Enter the static IP"), "",
                 m_settings.StaticIp, UIUtils.EInputKbdType.Default);
             // Empty or whitespace input, including a cancelled prompt, leaves the current value
             // unchanged.
@@ -191,7 +190,7 @@ namespace BelneZa {
         }
 
         async void GetSubnetMask() {
-            string value = await UIUtils.InputText(Utils.Xlt.M("GW_ENTER_MASK", "Enter the subnet mask"), "",
+            string value = await UIUtils.InputText(Xlt.M("GW_ENTER_MASK", "Enter the subnet mask"), "",
                 m_settings.StaticMask, UIUtils.EInputKbdType.Default);
             if (!string.IsNullOrWhiteSpace(value)) {
                 m_settings.StaticMask = value;
@@ -201,7 +200,7 @@ namespace BelneZa {
         }
 
         async void GetGateway() {
-            string value = await UIUtils.InputText(Utils.Xlt.M("GW_ENTER_GATEWAY", "Enter the default gateway"), "",
+            string value = await UIUtils.InputText(Xlt.M("GW_ENTER_GATEWAY", "Enter the default gateway"), "",
                 m_settings.StaticGateway, UIUtils.EInputKbdType.Default);
             if (!string.IsNullOrWhiteSpace(value)) {
                 m_settings.StaticGateway = value;
@@ -237,7 +236,7 @@ namespace BelneZa {
                 IsVisible = false
             };
             m_acceptButton = new Button {
-                Text = Utils.Xlt.M("WORD_ACCEPT", "Accept"),
+                Text = Xlt.M("WORD_ACCEPT", "Accept"),
                 FontSize = Uis.BigFontSize,
                 HorizontalOptions = LayoutOptions.FillAndExpand
             };
