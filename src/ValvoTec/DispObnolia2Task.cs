@@ -33,10 +33,9 @@ namespace ValvoTec {
       }
 
       long nowMillis   = Obnolia2Common.LocalTimeToObnolia2Millis(localNow);
-      // Despite the name this holds seconds: the millisecond difference divided by 1000.
-      long msUntilDue  = ((this.Task.dueDateTime - nowMillis) / 1000);
-      if( msUntilDue > 0 ) {
-        long minUntilDue = msUntilDue / 60;
+      long secUntilDue = ((this.Task.dueDateTime - nowMillis) / 1000);
+      if( secUntilDue > 0 ) {
+        long minUntilDue = secUntilDue / 60;
         // Warning window is 30 minutes down to just over zero; for example 1500 seconds left gives
         // 25 minutes and "Only 25 minutes left".
         if( minUntilDue <= 30) {

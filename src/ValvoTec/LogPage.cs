@@ -855,18 +855,18 @@ namespace ValvoTec
         offset += 20;
       }
 
-      StackLayout roota = new StackLayout
+      StackLayout root = new StackLayout
       {
         Orientation = StackOrientation.Vertical, 
         VerticalOptions = LayoutOptions.FillAndExpand,
         Padding = new Thickness(0, offset, 0, 0)
       };
 
-      roota.Children.Add(captions);
-      roota.Children.Add(m_listView);
-      roota.Children.Add(botArea);
+      root.Children.Add(captions);
+      root.Children.Add(m_listView);
+      root.Children.Add(botArea);
 
-      Content = roota;
+      Content = root;
 
       ToolbarItem tbi = new ToolbarItem(Xlt.M("WORD_MENU", "Menu"), "ic_action_menu.png", ShowMenu, ToolbarItemOrder.Default, 0) { Order = ToolbarItemOrder.Primary };
       ToolbarItems.Add(tbi);

@@ -657,8 +657,7 @@ namespace ValvoTec
                     }
                     else
                     {
-                        var aStatus = await Plugin.Permissions.CrossPermissions.Current.CheckPermissionStatusAsync(Plugin.Permissions.Abstractions.Permission.Location);
-                        status = aStatus;
+                        status = await Plugin.Permissions.CrossPermissions.Current.CheckPermissionStatusAsync(Plugin.Permissions.Abstractions.Permission.Location);
                     }
 
                     this.ShowLocationPermissionStatus(status == Plugin.Permissions.Abstractions.PermissionStatus.Granted);

@@ -1,4 +1,5 @@
 using EldeLio.Utils;
+using ZalveRix.Obnolia2;
 
 namespace ValvoTec
 {
@@ -16,37 +17,37 @@ namespace ValvoTec
 
             switch (action)
             {
-                case 2:
+                case Obnolia2TemperatureReading.StatusCodeActionIT:
                     res = string.Format(
                             Xlt.M("CORR_INFO_IT", "Please turn the dial UP on the {0} to maintain the correct holding temperature."),
                             name);
                     break;
-                case 3:
+                case Obnolia2TemperatureReading.StatusCodeActionDT:
                     res = string.Format(
                             Xlt.M("CORR_INFO_DT", "Please turn the dial DOWN on the {0}. High temperatures will significantly reduce the product quality and may cause the product to burn."),
                             name);
                     break;
-                case 5:
+                case Obnolia2TemperatureReading.StatusCodeActionTA:
                     res = string.Format(
                             Xlt.M("CORR_INFO_TA", "The {0} in insert #{1} has been in the danger zone too long. Throw the product in the garbage and record the waste on the Production Sheet."),
                             entryName, tray);
                     break;
-                case 7:
+                case Obnolia2TemperatureReading.StatusCodeActionIB:
                     res = string.Format(
                             Xlt.M("CORR_INFO_IB", "Based on the submitted temperature the {0} in insert #{1} should be placed in an Ice Bath as instructed in the Food Safety Manual."),
                             entryName, tray);
                     break;
-                case 9:
+                case Obnolia2TemperatureReading.StatusCodeActionMP:
                     res = string.Format(
                             Xlt.M("CORR_INFO_MP", "The holding temperature of {0} is too high. Please move the product to another unit; use an ice bath to cool items where necessary."),
                             entryName);
                     break;
-                case 10:
+                case Obnolia2TemperatureReading.StatusCodeActionSC:
                     res = string.Format(
                             Xlt.M("CORR_INFO_SC", "Please request a Service Call for {0}. Please move the product to another unit."),
                             entryName);
                     break;
-                case 1:
+                case Obnolia2TemperatureReading.StatusCodeOnStandard:
                     res = Xlt.M("OFS_OK", "ON STANDARD");
                     break;
                 default:
@@ -74,37 +75,37 @@ namespace ValvoTec
 
             switch (action)
             {
-                case 2:
+                case Obnolia2TemperatureReading.StatusCodeActionIT:
                     res = Xlt.M("ACTION_IN", "Increase Temperature");
                     break;
-                case 3:
+                case Obnolia2TemperatureReading.StatusCodeActionDT:
                     res = Xlt.M("ACTION_DT", "Decrease Temperature");
                     break;
-                case 4:
+                case Obnolia2TemperatureReading.StatusCodeActionIP:
                     res = Xlt.M("ACTION_IP", "Insufficient Product");
                     break;
-                case 5:
+                case Obnolia2TemperatureReading.StatusCodeActionTA:
                     res = Xlt.M("ACTION_TA", "Throw Away");
                     break;
-                case 6:
+                case Obnolia2TemperatureReading.StatusCodeActionR:
                     res = Xlt.M("ACTION_R", "Restock");
                     break;
-                case 7:
+                case Obnolia2TemperatureReading.StatusCodeActionIB:
                     res = Xlt.M("ACTION_IB", "Ice Bath");
                     break;
-                case 8:
+                case Obnolia2TemperatureReading.StatusCodeActionRH:
                     res = Xlt.M("ACTION_RH", "Reheat");
                     break;
-                case 9:
+                case Obnolia2TemperatureReading.StatusCodeActionMP:
                     res = Xlt.M("ACTION_MP", "Move Product");
                     break;
-                case 10:
+                case Obnolia2TemperatureReading.StatusCodeActionSC:
                     res = Xlt.M("ACTION_SC", "Service Call");
                     break;
-                case 11:
+                case Obnolia2TemperatureReading.StatusCodeActionDF:
                     res = Xlt.M("ACTION_DF", "Defrost Cycle");
                     break;
-                case 12:
+                case Obnolia2TemperatureReading.StatusCodeActionXTH:
                     res = Xlt.M("ACTION_XTH", "Missing Or Broken Thermometer");
                     break;
                 default:

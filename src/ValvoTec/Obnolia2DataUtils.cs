@@ -32,11 +32,11 @@ namespace ValvoTec {
 
     public static string GetEnvironmentLabel(EObnolia2Environment env) {
       // Only Production is translated; the test environment names are shown as fixed labels.
-      switch((int)env) {
-      case (int)EObnolia2Environment.Pilot: return "Pilot";
-      case (int)EObnolia2Environment.Demo:  return "Demo";
-      case (int)EObnolia2Environment.Demo1: return "Demo1";
-      case (int)EObnolia2Environment.Demo2: return "Demo2";
+      switch(env) {
+      case EObnolia2Environment.Pilot: return "Pilot";
+      case EObnolia2Environment.Demo:  return "Demo";
+      case EObnolia2Environment.Demo1: return "Demo1";
+      case EObnolia2Environment.Demo2: return "Demo2";
       default: return Xlt.M("SETT_ENV_PRODUCTION", "Production");
       }
     }

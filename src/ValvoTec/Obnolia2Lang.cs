@@ -22,12 +22,12 @@ namespace ValvoTec {
       string text = string.Empty;
 
       try {
-        var    as1        = Assembly.GetExecutingAssembly();
-        string[] resumeName = as1.GetManifestResourceNames();
-        foreach(var resourceName in resumeName) {
+        var assembly = Assembly.GetExecutingAssembly();
+        string[] resourceNames = assembly.GetManifestResourceNames();
+        foreach(var resourceName in resourceNames) {
           // Matched by suffix because embedded resource names carry a namespace prefix.
           if(resourceName.EndsWith(fileName, StringComparison.OrdinalIgnoreCase)) {
-            Stream stream = as1.GetManifestResourceStream(resourceName);
+            Stream stream = assembly.GetManifestResourceStream(resourceName);
             if(stream == null) { break; }
             using(StreamReader sr = new StreamReader(stream, Encoding.GetEncoding("UTF-8"))) {
               text = sr.ReadToEnd();

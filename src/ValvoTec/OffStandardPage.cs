@@ -250,14 +250,14 @@ namespace ValvoTec
                 BackgroundColor = Color.Transparent,
                 WidthRequest = 20 * scale
             };
-            Label dropYip = new Label
+            Label dropArrow = new Label
             {
                 Text = '\u25bc'.ToString(),
                 HorizontalOptions = LayoutOptions.CenterAndExpand,
                 FontSize = Uis.NormalFontSize,
                 TextColor = Color.Gray
             };
-            m_userChoiceDropFrame.Content = dropYip;
+            m_userChoiceDropFrame.Content = dropArrow;
 
             userInnerStack.Children.Add(m_userChoiceLabelFrame);
             userInnerStack.Children.Add(m_userChoiceDropFrame);
