@@ -79,9 +79,9 @@ namespace ZalveRix.Obnolia2
             // Only hour and minute are kept; the fixed date lets ToShortTimeString format the time
             // of day in the current culture.
             hour = hour % 24;
-            var t2 = new DateTime(2000, 1, 1, hour, mins, 0);
+            var timeOfDay = new DateTime(2000, 1, 1, hour, mins, 0);
             
-            return t2.ToShortTimeString();
+            return timeOfDay.ToShortTimeString();
         }
 
         /// <summary>

@@ -87,10 +87,10 @@ namespace ZalveRix.Obnolia2
                 {
 
                     ShowFeedback(Xlt.M("LOGIN_GET_PROFILE", "Retrieving user profile..."));
-                    var response1 = await m_obnolia2Endpoints.GetUserProfile();
-                    if (response1.status.Success)
+                    var profileResponse = await m_obnolia2Endpoints.GetUserProfile();
+                    if (profileResponse.status.Success)
                     {
-                        Data.User = response1.data as Obnolia2UserProfile;
+                        Data.User = profileResponse.data as Obnolia2UserProfile;
                         if (Data.User != null)
                         {
                             var user = Data.User;
@@ -105,7 +105,7 @@ namespace ZalveRix.Obnolia2
                     }
                     else
                     {
-                        ShowError($"Request error. Status: {response1.status.StatusCode}, {response1.status.ErrorMessage}");
+                        ShowError($"Request error. Status: {profileResponse.status.StatusCode}, {profileResponse.status.ErrorMessage}");
                     }
                 }
                 else
@@ -174,11 +174,11 @@ namespace ZalveRix.Obnolia2
             // returned as text, so callers always get a non-null string.
             if (m_obnolia2Endpoints.LocationCodes != null)
             {
-                var cLocationCode =
+                var locationCode =
                     m_obnolia2Endpoints.LocationCodes.FirstOrDefault(l => l.id == locationId);
-                if (cLocationCode != null)
+                if (locationCode != null)
                 {
-                    ret = cLocationCode.locationCd;
+                    ret = locationCode.locationCd;
                 }
             }
 

@@ -218,10 +218,10 @@ namespace ZalveRix.Obnolia2
 
                 // Credentials are escaped so characters such as & or = cannot break the form
                 // encoding.
-                string post_data = "username=" + Uri.EscapeDataString(userName ?? string.Empty) +
+                string postData = "username=" + Uri.EscapeDataString(userName ?? string.Empty) +
                                    "&password=" + Uri.EscapeDataString(password ?? string.Empty) +
                                    "&client_id=CLIENT_ID_PLACEHOLDER&grant_type=password&scope=read";
-                StringContent content = new StringContent(post_data, Encoding.UTF8, "application/x-www-form-urlencoded");
+                StringContent content = new StringContent(postData, Encoding.UTF8, "application/x-www-form-urlencoded");
                 
                 var response = await m_client.PostAsync(uri, content);
                 resp.status.StatusCode = (int)response.StatusCode;
@@ -322,7 +322,7 @@ namespace ZalveRix.Obnolia2
             }
             catch (Exception ex)
             {
-                resp.status.Success = false;;
+                resp.status.Success = false;
                 resp.status.ErrorMessage = "GDR: " + ex.Message;
             }
 
@@ -375,7 +375,7 @@ namespace ZalveRix.Obnolia2
             }
             catch (Exception ex)
             {
-                resp.status.Success = false; ;
+                resp.status.Success = false;
                 resp.status.ErrorMessage = "GTLI: " + ex.Message;
             }
 

@@ -10,7 +10,7 @@ namespace ZalveRix.Obnolia2
 	/// </summary>
 	public class Obnolia2EquipmentExplorer
 	{
-		private List<Obnolia2EquipmentExplorer.Equipment> m_equipment;
+		private List<Equipment> m_equipment;
 
 		public Obnolia2EquipmentExplorer()
 		{
@@ -37,7 +37,7 @@ namespace ZalveRix.Obnolia2
 					 *  "tempReadingAutomated":false,"calibrationSets":[],"calibrationLogCategories":[],"materialNo":null,"section":null,"subSection":null,"temperatureLogCategories":[],
 					 *  "lookTemperatureHandlingProfile":null,"lookTemperatureHoldingProfile":{"cd":"OTHER","name":"OTHER","dangerTemperature":{"minTemperatureF":36,"maxTemperatureF":38,"minTemperatureC":36,"maxTemperatureC":38},"holdingTemperature":{"minTemperatureF":36,"maxTemperatureF":38,"minTemperatureC":36,"maxTemperatureC":38},"updatedDateTime":null},"schedules":[],"scheduled":false,"qualityCheckCategories":[],"equipmentHoldingCategories":[]},"zone":1,"serialNumber":null,"lookCalibrationSet":null,"automatedTempReading":false,"automatedTempReadingId":null}]
 					 */
-					m_equipment = JsonConvert.DeserializeObject<List<Obnolia2EquipmentExplorer.Equipment>>(text);
+					m_equipment = JsonConvert.DeserializeObject<List<Equipment>>(text);
 				}
 			}
 			catch (Exception)
@@ -50,7 +50,7 @@ namespace ZalveRix.Obnolia2
 		/// <summary>
 		/// May return null: before parsing, after blank input, or if the JSON was null.
 		/// </summary>
-		public List<Obnolia2EquipmentExplorer.Equipment> GetEquipment()
+		public List<Equipment> GetEquipment()
 		{
 			return m_equipment;
 		}
@@ -118,7 +118,7 @@ namespace ZalveRix.Obnolia2
 			public int id { get; set; }
 
 			// Prop.
-			public Obnolia2EquipmentExplorer.Attribute attribute { get; set; }
+			public Attribute attribute { get; set; }
 
 			// Prop.
 			public string value { get; set; }
@@ -130,7 +130,7 @@ namespace ZalveRix.Obnolia2
 			public int id { get; set; }
 
 			// Prop.
-			public Obnolia2EquipmentExplorer.Attribute attribute { get; set; }
+			public Attribute attribute { get; set; }
 
 			// Prop.
 			public string value { get; set; }
@@ -146,7 +146,7 @@ namespace ZalveRix.Obnolia2
 			public int id { get; set; }
 
 			// Prop.
-			public Obnolia2EquipmentExplorer.Attribute attribute { get; set; }
+			public Attribute attribute { get; set; }
 
 			// Prop.
 			public object value { get; set; }
@@ -158,7 +158,7 @@ namespace ZalveRix.Obnolia2
 			public int id { get; set; }
 
 			// Prop.
-			public Obnolia2EquipmentExplorer.Attribute attribute { get; set; }
+			public Attribute attribute { get; set; }
 
 			// Prop.
 			public string value { get; set; }
@@ -170,7 +170,7 @@ namespace ZalveRix.Obnolia2
 			public int id { get; set; }
 
 			// Prop.
-			public Obnolia2EquipmentExplorer.Attribute attribute { get; set; }
+			public Attribute attribute { get; set; }
 
 			// Prop.
 			public string value { get; set; }
@@ -182,7 +182,7 @@ namespace ZalveRix.Obnolia2
 			public int id { get; set; }
 
 			// Prop.
-			public Obnolia2EquipmentExplorer.Attribute attribute { get; set; }
+			public Attribute attribute { get; set; }
 
 			// Prop.
 			public string value { get; set; }
@@ -194,7 +194,7 @@ namespace ZalveRix.Obnolia2
 			public int id { get; set; }
 
 			// Prop.
-			public Obnolia2EquipmentExplorer.Attribute attribute { get; set; }
+			public Attribute attribute { get; set; }
 
 			// Prop.
 			public string value { get; set; }
@@ -206,7 +206,7 @@ namespace ZalveRix.Obnolia2
 			public int id { get; set; }
 
 			// Prop.
-			public Obnolia2EquipmentExplorer.Attribute attribute { get; set; }
+			public Attribute attribute { get; set; }
 
 			// Prop.
 			public string value { get; set; }
@@ -219,28 +219,28 @@ namespace ZalveRix.Obnolia2
 		public class Attributes
 		{
 			// Prop.
-			public Obnolia2EquipmentExplorer.CONFIGELLIGEQUIPMENT CONFIG_ELLIG_EQUIPMENT { get; set; }
+			public CONFIGELLIGEQUIPMENT CONFIG_ELLIG_EQUIPMENT { get; set; }
 
 			// Prop.
-			public Obnolia2EquipmentExplorer.CONFIGELLIGQUIZ CONFIG_ELLIG_QUIZ { get; set; }
+			public CONFIGELLIGQUIZ CONFIG_ELLIG_QUIZ { get; set; }
 
 			// Prop.
-			public Obnolia2EquipmentExplorer.YFID YF_ID { get; set; }
+			public YFID YF_ID { get; set; }
 
 			// Prop.
-			public Obnolia2EquipmentExplorer.CONFIGELLIGMENUITEM CONFIG_ELLIG_MENU_ITEM { get; set; }
+			public CONFIGELLIGMENUITEM CONFIG_ELLIG_MENU_ITEM { get; set; }
 
 			// Prop.
-			public Obnolia2EquipmentExplorer.CONFIGELLIGTASK CONFIG_ELLIG_TASK { get; set; }
+			public CONFIGELLIGTASK CONFIG_ELLIG_TASK { get; set; }
 
 			// Prop.
-			public Obnolia2EquipmentExplorer.FWCD FW_CD { get; set; }
+			public FWCD FW_CD { get; set; }
 
 			// Prop.
-			public Obnolia2EquipmentExplorer.CONFIGELLIGCALENDAREVENT CONFIG_ELLIG_CALENDAR_EVENT { get; set; }
+			public CONFIGELLIGCALENDAREVENT CONFIG_ELLIG_CALENDAR_EVENT { get; set; }
 
 			// Prop.
-			public Obnolia2EquipmentExplorer.RMMELIGIBLE RMM_ELIGIBLE { get; set; }
+			public RMMELIGIBLE RMM_ELIGIBLE { get; set; }
 		}
 
 		public class LookDagType
@@ -264,13 +264,13 @@ namespace ZalveRix.Obnolia2
 			public int id { get; set; }
 
 			// Prop.
-			public Obnolia2EquipmentExplorer.Attributes attributes { get; set; }
+			public Attributes attributes { get; set; }
 
 			// Prop.
 			public object deletedDateTime { get; set; }
 
 			// Prop.
-			public Obnolia2EquipmentExplorer.LookDagType lookDagType { get; set; }
+			public LookDagType lookDagType { get; set; }
 
 			// Prop.
 			public string name { get; set; }
@@ -327,10 +327,10 @@ namespace ZalveRix.Obnolia2
 			public string name { get; set; }
 
 			// Prop.
-			public Obnolia2EquipmentExplorer.DangerTemperature dangerTemperature { get; set; }
+			public DangerTemperature dangerTemperature { get; set; }
 
 			// Prop.
-			public Obnolia2EquipmentExplorer.HoldingTemperature holdingTemperature { get; set; }
+			public HoldingTemperature holdingTemperature { get; set; }
 
 			// Prop.
 			public object updatedDateTime { get; set; }
@@ -342,10 +342,10 @@ namespace ZalveRix.Obnolia2
 			public int id { get; set; }
 
 			// Prop.
-			public Obnolia2EquipmentExplorer.EquipmentType equipmentType { get; set; }
+			public EquipmentType equipmentType { get; set; }
 
 			// Prop.
-			public Obnolia2EquipmentExplorer.Manufacturer manufacturer { get; set; }
+			public Manufacturer manufacturer { get; set; }
 
 			// Prop.
 			public string model { get; set; }
@@ -360,7 +360,7 @@ namespace ZalveRix.Obnolia2
 			public List<object> mediaLinks { get; set; }
 
 			// Prop.
-			public Obnolia2EquipmentExplorer.Dag dag { get; set; }
+			public Dag dag { get; set; }
 
 			// Prop.
 			public bool tempReadingAutomated { get; set; }
@@ -387,7 +387,7 @@ namespace ZalveRix.Obnolia2
 			public object lookTemperatureHandlingProfile { get; set; }
 
 			// Prop.
-			public Obnolia2EquipmentExplorer.LookTemperatureHoldingProfile lookTemperatureHoldingProfile { get; set; }
+			public LookTemperatureHoldingProfile lookTemperatureHoldingProfile { get; set; }
 
 			// Prop.
 			public List<object> schedules { get; set; }
@@ -412,7 +412,7 @@ namespace ZalveRix.Obnolia2
 			public int id { get; set; }
 
 			// Prop.
-			public Obnolia2EquipmentExplorer.EquipmentData equipment { get; set; }
+			public EquipmentData equipment { get; set; }
 
 			// Prop.
 			public int zone { get; set; }
